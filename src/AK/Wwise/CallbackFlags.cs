@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace AK.Wwise
+{
+	[Serializable]
+	public class CallbackFlags
+	{
+		public uint value = 0;
+	}
+}
