@@ -4,7 +4,6 @@ using UnityEditor;
 using UnityEngine;
 using AK.Wwise;
 using System.Collections.Generic;
-using UnityEngine.Serialization;
 
 [DisallowMultipleComponent]
 public class AkTerminator : MonoBehaviour 

@@ -157,6 +157,12 @@ public class PlayerController : MonoBehaviour
         }
     }
 
+    [YarnCommand("enableComboSpells")]
+    public void EnableComboSpells()
+    {
+        combo.EnableComboSpells(true);
+    }
+
     [YarnCommand("reset")]
     public void ResetAfterConvo() {
         resetAfterConvo = true;
@@ -299,6 +305,7 @@ public class PlayerController : MonoBehaviour
     void OnGrind(InputValue value) => input.grind = value.isPressed;
     void OnManual(InputValue value)
     {
+        input.manual = value.isPressed;
     }
 
     void OnRevert()

@@ -4,7 +4,6 @@ using System.Xml.Schema;
 using kTools.Decals;
 using UnityEngine;
 using UnityEngine.UI;
-using Yarn.Markup;
 using Yarn.Unity;
 
 /// <summary>

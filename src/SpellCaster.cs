@@ -409,6 +409,13 @@ public class SpellCaster : MonoBehaviour
         }
 
         player.hud.castSpellDisplay.Show(info.spell);
+        foreach (DeliaZone zone in FindObjectsOfType<DeliaZone>())
+        {
+            if (zone.inZone)
+            {
+                zone.lastspell = info;
+            }
+        }
 
         // Runs after every spell type, so the suburb dialogue fires on the first cast of any spell
         // once its conversation has started.

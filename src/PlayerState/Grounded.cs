@@ -60,10 +60,12 @@ namespace PlayerState
             // The combo cannot time out during a manual.
             player.combo.SetCanTimeout(!player.input.manual);
             if (player.input.manual && !doingManual) {
-                // The Manual trick is pushed only once per entry into the manual; doingManual is
-                // never cleared here.
+                // The Manual trick is pushed only once per manual; doingManual is cleared when the
+                // manual ends.
                 doingManual = true;
                 player.combo.Push(Trick.Manual);
+            } else if (!player.input.manual) {
+                doingManual = false;
             }
 
             skater.SetPedaling(player.input.pedal && !jumping && !player.spells.boost.isActive && !player.input.manual);

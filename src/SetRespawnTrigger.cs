@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/// <summary>
+/// While the player's board is inside this trigger, the player respawns at respawnPoint (Grounded
+/// moves the respawn point here).
+/// </summary>
+public class SetRespawnTrigger : MonoBehaviour
+{
+    public Transform respawnPoint;
+
+    void OnTriggerEnter(Collider other)
+    {
+        PlayerController player = PlayerOf(other);
+        if (player != null)
+        {
+            player.inSetRespawnTrigger = this;
+        }
+    }
+
+    void OnTriggerStay(Collider other) => OnTriggerEnter(other);
+
+    void OnTriggerExit(Collider other)
+    {
+        PlayerController player = PlayerOf(other);
+        if (player != null && player.inSetRespawnTrigger == this)
+        {
+            player.inSetRespawnTrigger = null;
+        }
+    }
+
+    static PlayerController PlayerOf(Collider other)
+    {
+        BoardController board = other.GetComponentInParent<BoardController>();
+        if (board == null)
+        {
+            return null;
+        }
+
+        PlayerController player = board.GetComponentInParent<PlayerController>();
+        return player != null && player.board == board ? player : null;
+    }
+}

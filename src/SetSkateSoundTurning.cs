@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// On the board: sends how hard the skater turns to the skate sound as an RTPC on this object.
+/// </summary>
+public class SetSkateSoundTurning : MonoBehaviour
+{
+    public AK.Wwise.RTPC Turning = new AK.Wwise.RTPC();
+
+    public void setTurnRTCP(float value)
+    {
+        Turning.SetValue(gameObject, value);
+    }
+
+    public void resetTurnRTCP()
+    {
+        Turning.SetValue(gameObject, 0);
+    }
+}
