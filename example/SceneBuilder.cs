@@ -179,8 +179,9 @@ namespace Example
             endScene.circle.turnSpeed = 3;
             endScene.circle.distanceForMaxTurn = 5;
 
-            var bounds = Make("TutorialBounds", null, new Vector3(0, 5, 0));
-            Box(bounds, new Vector3(30, 20, 30), true);
+            // The tutorial's ledge and the whole rail run, so the guide's long grind stays inside.
+            var bounds = Make("TutorialBounds", null, new Vector3(0, 5, 42.5f));
+            Box(bounds, new Vector3(30, 20, 115), true);
             bounds.AddComponent<KeepPlayerInTutorial>();
             var wind = Make("WindTunnel", null, new Vector3(-80, 1, 40));
             Box(wind, new Vector3(6, 4, 10), true);

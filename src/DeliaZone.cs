@@ -34,6 +34,8 @@ public class DeliaZone : MonoBehaviour
 
     public bool inZone; // Boolean to keep track if the player is in the zone
 
+    bool failed; // Set by a banned trick or spell, cleared only by ResetZone
+
     void Start()
     {
         ResetZone();
@@ -73,6 +75,7 @@ public class DeliaZone : MonoBehaviour
 
                         // A failure sticks until reset, even if required moves are done later.
                         valid = false; // First, make the challenge invalid
+                        failed = true;
 
                         challengeInfo.text = "Challenge Failed: leave zone to reset";  // Display failure message on UI
 
@@ -92,6 +95,7 @@ public class DeliaZone : MonoBehaviour
                     {
 
                         valid = false; // First, make the challenge invalid
+                        failed = true;
 
                         challengeInfo.text = "Challenge Failed: leave zone to reset"; // Display failure message on UI
 
@@ -110,13 +114,13 @@ public class DeliaZone : MonoBehaviour
 
             if (requiredSpells.Length != 0) // Check if the player is required to perform certain spells in the course of the challenge 
             {
-                todoSpells.Remove(lastspell); // Check off spells that have been done.
+                todoSpells.RemoveAll(spell => lastspell != null && spell.spell == lastspell.spell); // Check off spells that have been done.
             }
   
 
             // Success needs at least one required trick and one required spell; with either list
             // empty the zone counts as valid from reset.
-            if (requiredSpells.Length != 0 && requiredTricks.Length != 0 && todoTricks.Count == 0 && todoSpells.Count == 0)  // If the player has performed all the necessary tricks/spells
+            if (requiredSpells.Length != 0 && requiredTricks.Length != 0 && todoTricks.Count == 0 && todoSpells.Count == 0 && !failed)  // If the player has performed all the necessary tricks/spells
             {
                 valid = true; // The challenge is completed (valid)
             }
@@ -128,6 +132,7 @@ public class DeliaZone : MonoBehaviour
         inZone = false;
 
         lastspell = null;
+        failed = false;
         // Ollie is the "no trick yet" value, so a banned Ollie fails the zone at once on the next
         // stay.
         lasttrick = Trick.Ollie;
