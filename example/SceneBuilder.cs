@@ -77,10 +77,12 @@ namespace Example
             BuildBubble(runnerObject, camera.GetComponent<Camera>());
             var toggle = ui.dialogueToggle = runnerObject.AddComponent<DialogueToggle>();
             toggle.border = Make("Border", runnerObject.transform);
-            toggle.border.AddComponent<Image>();
+            // The dialogue box starts hidden; the dialogue's start shows it.
+            toggle.border.AddComponent<Image>().enabled = false;
             toggle.background = Make("Background", runnerObject.transform);
-            toggle.background.AddComponent<Image>();
+            toggle.background.AddComponent<Image>().enabled = false;
             toggle.prompt = Make("Prompt", runnerObject.transform).AddComponent<Image>();
+            toggle.prompt.enabled = false;
             ui.lineText = toggle.text = Label("Line", runnerObject.transform, "");
             var tracker = runnerObject.AddComponent<NodeVisitedTracker>();
             Set(tracker, "dialogueRunner", runner);
@@ -267,7 +269,7 @@ namespace Example
             player.grindingState.sparks = Fx("Sparks", boardObject.transform);
             player.grindingState.magic = Fx("Magic", boardObject.transform);
             var t = player.talkingState;
-            t.distanceFromNpc = 3; t.cameraPitch = 20; t.cameraYawOffset = 30; t.cameraDistance = 6;
+            t.distanceFromNpc = 3; t.cameraPitch = -20; t.cameraYawOffset = 30; t.cameraDistance = 6;
             player.preRaceState.cam = VirtualCam("PreRaceCam", playerObject.transform);
             player.dabState.cam = VirtualCam("DabCam", playerObject.transform);
 

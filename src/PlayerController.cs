@@ -334,9 +334,9 @@ public class PlayerController : MonoBehaviour
 
         // The target uses the board's own height, so LookAt only turns the board around the
         // vertical axis.
-        Vector3 target = new Vector3(playerCamera.transform.position.x, board.transform.position.y, playerCamera.transform.position.z);
+        Vector3 target = new Vector3(playerCamera.camera.transform.position.x, board.transform.position.y, playerCamera.camera.transform.position.z);
         board.transform.LookAt(target);
-        skater.TalkingLookAt(playerCamera.transform.position + Vector3.up * 30);
+        skater.TalkingLookAt(playerCamera.camera.transform.position + Vector3.up * 30);
         
     }
 
