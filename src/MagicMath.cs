@@ -12,12 +12,12 @@ public static class MagicMath
     }
 
     /// <summary>
-    /// Eases only while the target grows past current in size on the same side of zero; a smaller
-    /// target or one on the other side is followed at once.
+    /// Eases only while the target grows past current in size (either side of zero); a smaller
+    /// target is followed at once.
     /// </summary>
     public static float ApproachIfGreater(float current, float target, float rate, float dt)
     {
-        if (current * target >= 0 && Mathf.Abs(target) > Mathf.Abs(current))
+        if (Mathf.Abs(target) > Mathf.Abs(current))
         {
             return Approach(current, target, rate, dt);
         }
