@@ -179,8 +179,9 @@ namespace Example
             endScene.circle.turnSpeed = 3;
             endScene.circle.distanceForMaxTurn = 5;
 
-            var bounds = Make("TutorialBounds", null, new Vector3(0, 5, 0));
-            Box(bounds, new Vector3(30, 20, 30), true);
+            // The tutorial's ledge and the whole rail run, so the guide's long grind stays inside.
+            var bounds = Make("TutorialBounds", null, new Vector3(0, 5, 42.5f));
+            Box(bounds, new Vector3(30, 20, 115), true);
             bounds.AddComponent<KeepPlayerInTutorial>();
             var wind = Make("WindTunnel", null, new Vector3(-80, 1, 40));
             Box(wind, new Vector3(6, 4, 10), true);
@@ -390,7 +391,8 @@ namespace Example
         static void BuildRails()
         {
             // A run-up on the ledge, two joined rails, then four more, each a little lower, so
-            // dropping off one end lands on the next: six grinds, five of them in a row.
+            // dropping off one end lands on the next: five grinds in a row. Each trigger stops a metre
+            // short of its rail's ends, so a board entering it is already over the rail.
             Make("RailRunUp", null, new Vector3(6, 2.2f, -4));
             GrindRail previous = null;
             float y = 1.9f, z = 10.5f;
@@ -402,7 +404,7 @@ namespace Example
                 rail.end = new Vector3(0, 0, 12);
                 rail.minimumSpeed = 8;
                 var trigger = Make("Trigger", railObject.transform, new Vector3(6, y, z + 6));
-                Box(trigger, new Vector3(2, 1.2f, 12), true);
+                Box(trigger, new Vector3(2, 1.2f, 10), true);
                 trigger.AddComponent<GrindTrigger>().rail = rail;
                 if (i == 2)
                 {
