@@ -393,7 +393,8 @@ namespace Example
         static void BuildRails()
         {
             // A run-up on the ledge, two joined rails, then four more, each a little lower, so
-            // dropping off one end lands on the next: six grinds, five of them in a row.
+            // dropping off one end lands on the next: five grinds in a row. Each trigger stops a metre
+            // short of its rail's ends, so a board entering it is already over the rail.
             Make("RailRunUp", null, new Vector3(6, 2.2f, -4));
             GrindRail previous = null;
             float y = 1.9f, z = 10.5f;
@@ -405,7 +406,7 @@ namespace Example
                 rail.end = new Vector3(0, 0, 12);
                 rail.minimumSpeed = 8;
                 var trigger = Make("Trigger", railObject.transform, new Vector3(6, y, z + 6));
-                Box(trigger, new Vector3(2, 1.2f, 12), true);
+                Box(trigger, new Vector3(2, 1.2f, 10), true);
                 trigger.AddComponent<GrindTrigger>().rail = rail;
                 if (i == 2)
                 {
