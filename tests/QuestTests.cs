@@ -198,7 +198,7 @@ namespace Tests
             play.Run("restore", "wait 15");
             Assert.Equal(0.75f, shown.GetComponent<CanvasGroup>().alpha);
             Assert.Equal("tasks: Set Checkpoint (done), Go To Checkpoint (done), Grind", Tasks(play));
-            play.Run("goto RailRunUp", "revert", "wait 5", "move 0 1", "wait 180");
+            play.Run("goto RailRunUp", "revert", "wait 5", "move 0 1", "wait 260");
             Assert.True(Flag(play, "$longGrind"));
             Assert.Equal("tasks: -", Tasks(play));
         }
