@@ -185,6 +185,10 @@ namespace Example
             var wind = Make("WindTunnel", null, new Vector3(-80, 1, 40));
             Box(wind, new Vector3(6, 4, 10), true);
             wind.AddComponent<ForceTrigger>().force = 30;
+            wind.AddComponent<AkTriggerEnter>().triggerObject = player.board.gameObject;
+            var whoosh = wind.AddComponent<TriggerSound>();
+            whoosh.data = Sound("Play_Wind");
+            whoosh.triggerList = new List<int> { (int)AkUtilities.ShortIDGenerator.Compute(nameof(AkTriggerEnter)) };
             Make("Arrow").AddComponent<LookWhereGoing>();
             Make("MapCam", null, new Vector3(0, 50, 0)).AddComponent<CameraFollow>().target = player.skater.transform;
             var combiner = Make("Houses", null, new Vector3(-120, 0, 0));
