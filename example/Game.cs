@@ -152,6 +152,7 @@ namespace Example
             var board = player.board;
             var hud = player.hud;
             var ui = player.dialogueRunner.GetComponent<DialogueUI>();
+            var selector = GameObject.Find("GraffitiSelector").GetComponent<Image>();
             var tasks = UnityEngine.Object.FindObjectsOfType<TutorialTaskDisplay>()
                 .Select(t => t.GetComponentInChildren<Text>().text + (t.isCompleted ? " (done)" : ""));
             return $"state: {player.currentState.GetType().Name}\n" +
@@ -159,6 +160,7 @@ namespace Example
                    $"combo: {Shown(hud.comboDisplay.text)}\n" +
                    $"spell: {Shown(hud.castSpellDisplay.text)}\n" +
                    $"cards: {Shown(hud.collectableScore)}  posters: {Shown(hud.posterTracker)}\n" +
+                   $"spray: {(selector.color.a > 0 && selector.sprite != null ? selector.sprite.name : "-")}\n" +
                    $"race: {Shown(GameObject.Find("RaceTimer").GetComponent<Text>())}  challenge: {Shown(GameObject.Find("ChallengeInfo").GetComponent<Text>())}\n" +
                    $"paused: {MagicTrickGame.singleton.ui.pauseMenu.paused}  spells shown: {hud.spellList.activeSelf}  hud hidden: {hud.GetComponent<CanvasGroup>().alpha == 0}\n" +
                    $"dialogue: {(player.dialogueRunner.isDialogueRunning ? ui.currentLine : "-")}\n" +

@@ -170,7 +170,9 @@ namespace Example
             BuildRails();
             var wall = Make("GraffitiWall", null, new Vector3(-60, 3, 0));
             wall.layer = GraffitiWall.LAYER;
-            Box(wall, new Vector3(1, 6, 20));
+            // Its face looks along +x, toward Pup.
+            wall.transform.rotation = Quaternion.Euler(0, 90, 0);
+            Box(wall, new Vector3(20, 6, 1));
             wall.AddComponent<GraffitiWall>();
 
             var end = Make("EndScene", null, new Vector3(0, 0, -120));
@@ -216,6 +218,7 @@ namespace Example
             Box(boardObject, new Vector3(0.4f, 0.2f, 1.2f));
             boardObject.AddComponent<Raycaster>();
             var board = boardObject.AddComponent<BoardController>();
+            board.groundDistance = 0.12f;
             boardObject.AddComponent<PlayerInteraction>();
             boardObject.AddComponent<SetSkateSoundTurning>().Turning = Rtpc("Turning");
             boardObject.AddComponent<setskatesoundvolume>().Speed = Rtpc("Speed");
