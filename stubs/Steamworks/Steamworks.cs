@@ -19,11 +19,6 @@ namespace Steamworks
             running = true;
         }
 
-        public static void Shutdown()
-        {
-            running = false;
-        }
-
         public static void RaiseOverlay(bool active)
         {
             if (running)

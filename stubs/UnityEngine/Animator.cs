@@ -100,7 +100,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => Param(name).floatValue = value;
         public float GetFloat(string name) => Find(name)?.floatValue ?? 0f;
         public void SetInteger(string name, int value) => Param(name).intValue = value;
-        public int GetInteger(string name) => Find(name)?.intValue ?? 0;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => currentState == null ? default : Info();
 

@@ -48,7 +48,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && !(m_GameObject is null) && m_GameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -79,7 +79,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
         public int pixelWidth = 1920;
         public int pixelHeight = 1080;
 

@@ -9,7 +9,6 @@ namespace UnityEngine
         static float scale = 1f;
 
         public static float fixedDeltaTime => 0.02f;
-        public static float unscaledDeltaTime => frameLength;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameLength * scale;
         public static float time => (float)(inFixedStep ? fixedTime : scaledTime);
 
