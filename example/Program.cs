@@ -4,7 +4,7 @@ using System.IO;
 namespace Example
 {
     /// <summary>
-    /// The start: `dotnet run --project example [--new] [--save DIR]`, then one command per line on
+    /// The start: `dotnet run --project example -- [--new] [--save DIR]`, then one command per line on
     /// standard input (a file can be piped in).
     /// </summary>
     public static class Program
@@ -21,9 +21,17 @@ namespace Example
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                if (!game.Run(line))
+                try
                 {
-                    break;
+                    if (!game.Run(line))
+                    {
+                        break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    // A mistyped name or value: the game goes on.
+                    Console.WriteLine("Cannot run \"" + line + "\": " + e.Message);
                 }
             }
         }

@@ -74,16 +74,7 @@ namespace Example
             var runner = runnerObject.AddComponent<DialogueRunner>();
             runner.variableStorage = variables;
             runner.dialogueUI = ui;
-            BuildBubble(runnerObject, camera.GetComponent<Camera>());
-            var toggle = ui.dialogueToggle = runnerObject.AddComponent<DialogueToggle>();
-            toggle.border = Make("Border", runnerObject.transform);
-            // The dialogue box starts hidden; the dialogue's start shows it.
-            toggle.border.AddComponent<Image>().enabled = false;
-            toggle.background = Make("Background", runnerObject.transform);
-            toggle.background.AddComponent<Image>().enabled = false;
-            toggle.prompt = Make("Prompt", runnerObject.transform).AddComponent<Image>();
-            toggle.prompt.enabled = false;
-            ui.lineText = toggle.text = Label("Line", runnerObject.transform, "");
+            BuildBubble(runnerObject, camera.GetComponent<Camera>(), ui);
             var tracker = runnerObject.AddComponent<NodeVisitedTracker>();
             Set(tracker, "dialogueRunner", runner);
             runner.onNodeComplete.AddListener(tracker.NodeComplete);
@@ -506,20 +497,26 @@ namespace Example
             }
         }
 
-        static void BuildBubble(GameObject runnerObject, Camera camera)
+        static void BuildBubble(GameObject runnerObject, Camera camera, DialogueUI ui)
         {
             var bubble = runnerObject.AddComponent<SwitchBubble>();
             bubble.cam = camera;
-            var speech = Make("SpeechBubble", runnerObject.transform);
-            speech.AddComponent<RectTransform>();
-            speech.AddComponent<Image>();
-            Make("Fill", speech.transform).AddComponent<Image>();
-            Label("Text", speech.transform, "");
+            var toggle = ui.dialogueToggle = runnerObject.AddComponent<DialogueToggle>();
+            toggle.border = Make("SpeechBubble", runnerObject.transform);
+            toggle.border.AddComponent<RectTransform>();
+            toggle.background = Make("Fill", toggle.border.transform);
+            ui.lineText = toggle.text = Label("Text", toggle.border.transform, "");
+            toggle.prompt = Make("Prompt", toggle.border.transform).AddComponent<Image>();
+            // The dialogue box starts hidden; the dialogue's start shows it.
+            toggle.border.AddComponent<Image>().enabled = false;
+            toggle.background.AddComponent<Image>().enabled = false;
+            toggle.prompt.enabled = false;
             bubble.options = Make("Options", runnerObject.transform).transform;
+            ui.optionTexts = new Text[2];
             for (int i = 1; i <= 2; i++)
             {
                 var option = Make("Option" + i + "Box", bubble.options);
-                Label("Option" + i, Make("Inner", option.transform).transform, "");
+                ui.optionTexts[i - 1] = Label("Option" + i, Make("Inner", option.transform).transform, "");
             }
         }
 

@@ -24,10 +24,6 @@ public class PlayerCamera : MonoBehaviour
     void Awake()
     {
         player = GetComponent<PlayerController>();
-        if (camera == null)
-        {
-            camera = GameObject.Find("Main Camera").GetComponent<Camera>();
-        }
         brain = camera.GetComponent<CinemachineBrain>();
     }
 

@@ -80,10 +80,6 @@ public class SettingsMenu : MonoBehaviour
 
     private void ApplyFov(float value)
     {
-        // A menu scene without the player has no camera to apply it to.
-        if (playerCamera != null)
-        {
-            playerCamera.camera.fieldOfView = value;
-        }
+        playerCamera.camera.fieldOfView = value;
     }
 }

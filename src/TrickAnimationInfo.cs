@@ -33,10 +33,6 @@ public class TrickAnimationInfo
             player.spells.CastSpellFromAnimation();
         }
         player.combo.Push(trick);
-        foreach (DeliaZone zone in UnityEngine.Object.FindObjectsOfType<DeliaZone>())
-        {
-            zone.SetLastTrick(trick);
-        }
     }
 
     public void OnFinish(PlayerController player)

@@ -33,6 +33,10 @@ public class TrickCombo
     {
         combo.Add(trick);
         MagicTrickGame.singleton.ui.hud.comboDisplay.Push(GetTrickName(trick));
+        foreach (DeliaZone zone in Object.FindObjectsOfType<DeliaZone>())
+        {
+            zone.SetLastTrick(trick);
+        }
         // Each push restarts the 2 s timeout, so a combo lasts as long as the tricks keep coming.
         timer = 0.0f;
         if (trick == Trick.RailGrind)

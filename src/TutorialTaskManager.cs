@@ -89,8 +89,6 @@ public class TutorialTaskManager : MonoBehaviour
             GameObject item = Instantiate(displayPrefab, container);
             TutorialTaskDisplay display = item.GetComponent<TutorialTaskDisplay>();
             display.SetTask(task.task, task.controls);
-            // An inactive prefab gives inactive copies; the display's Start runs once it is active.
-            item.SetActive(true);
             displays.Add(display);
         }
         return true;
