@@ -1,7 +1,7 @@
 // Stand-in for Cinemachine's virtual camera and brain (the package is not available here).
-// The live virtual camera is the enabled one on an active object with the highest Priority, ties going
-// to the one enabled last; each change of it starts a blend of the brain's blend time, during which
-// the brain's camera eases from where it was to the live camera's pose (looking at its LookAt if set).
+// The live virtual camera is the enabled one on an active object that was enabled last; each change of
+// it starts a blend of the brain's blend time, during which the brain's camera eases from where it was
+// to the live camera's pose (looking at its LookAt if set).
 using UnityEngine;
 
 namespace Cinemachine
@@ -11,7 +11,6 @@ namespace Cinemachine
         static int enableCount;
 
         public Transform LookAt;
-        public int Priority = 10;
         internal int enabledOrder;
 
         void OnEnable()
@@ -62,9 +61,7 @@ namespace Cinemachine
             CinemachineVirtualCamera best = null;
             foreach (var cam in FindObjectsOfType<CinemachineVirtualCamera>())
             {
-                if (cam.enabled && cam.gameObject.activeInHierarchy
-                    && (best == null || cam.Priority > best.Priority
-                        || (cam.Priority == best.Priority && cam.enabledOrder > best.enabledOrder)))
+                if (cam.enabled && cam.gameObject.activeInHierarchy && (best == null || cam.enabledOrder > best.enabledOrder))
                 {
                     best = cam;
                 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Animator, its controller and StateMachineBehaviour (Unity's engine is not available here).
-// The controller is filled in code: named states, each entered by a trigger, with a length in seconds
-// and the behaviours that hear the state's enter and exit.
+// The controller is filled in code: states, each named by the trigger that enters it, with a length in
+// seconds and the behaviours that hear the state's enter and exit.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public class AnimatorState
     {
-        public string name;
         public string trigger;
         public float length;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
@@ -28,7 +27,7 @@ namespace UnityEngine
 
         public AnimatorState AddState(string trigger, float length, params StateMachineBehaviour[] behaviours)
         {
-            var state = new AnimatorState { name = trigger, trigger = trigger, length = length };
+            var state = new AnimatorState { trigger = trigger, length = length };
             state.behaviours.AddRange(behaviours);
             states.Add(state);
             return state;
@@ -40,8 +39,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string name;
-        public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
 
         public bool IsName(string name) => this.name == name;
     }
@@ -49,7 +46,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -95,20 +91,13 @@ namespace UnityEngine
 
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => Param(name).boolValue = value;
-        // As in Unity, GetBool on a trigger tells whether it is set.
-        public bool GetBool(string name) => triggers.Contains(name) || (Find(name)?.boolValue ?? false);
         public void SetFloat(string name, float value) => Param(name).floatValue = value;
         public float GetFloat(string name) => Find(name)?.floatValue ?? 0f;
         public void SetInteger(string name, int value) => Param(name).intValue = value;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => currentState == null ? default : Info();
 
-        AnimatorStateInfo Info() => new AnimatorStateInfo
-        {
-            name = currentState.name,
-            length = currentState.length,
-            normalizedTime = currentState.length > 0f ? stateTime / currentState.length : 1f
-        };
+        AnimatorStateInfo Info() => new AnimatorStateInfo { name = currentState.trigger };
 
         void Update()
         {
@@ -122,10 +111,6 @@ namespace UnityEngine
                     {
                         gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
                     }
-                }
-                foreach (var b in currentState.behaviours.ToArray())
-                {
-                    b.OnStateUpdate(this, Info(), 0);
                 }
                 // A small allowance, so that a length of whole frames is not missed by rounding.
                 if (currentState != null && stateTime >= currentState.length - 1e-4f)

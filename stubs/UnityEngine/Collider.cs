@@ -73,19 +73,16 @@ namespace UnityEngine
         readonly Rigidbody m_Rigidbody;
         readonly ContactPoint[] m_Contacts;
 
-        internal Collision(Collider other, Rigidbody otherBody, Vector3 relativeVelocity, ContactPoint[] contacts)
+        internal Collision(Collider other, Rigidbody otherBody, ContactPoint[] contacts)
         {
             m_Collider = other;
             m_Rigidbody = otherBody;
             m_Contacts = contacts;
-            this.relativeVelocity = relativeVelocity;
         }
 
         public Collider collider => m_Collider;
-        public Rigidbody rigidbody => m_Rigidbody;
-        public GameObject gameObject => m_Collider.gameObject;
-        public Transform transform => m_Collider.transform;
-        public Vector3 relativeVelocity { get; }
+        // As in Unity, the other side's Rigidbody's object when it has one.
+        public GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject;
         public int contactCount => m_Contacts.Length;
         public ContactPoint GetContact(int index) => m_Contacts[index];
     }
@@ -119,8 +116,20 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+
+        // As in Unity, the transform of the hit collider's Rigidbody when it has one.
+        public Transform transform
+        {
+            get
+            {
+                if (m_Collider == null)
+                {
+                    return null;
+                }
+                Rigidbody body = m_Collider.attachedRigidbody;
+                return body != null ? body.transform : m_Collider.transform;
+            }
+        }
     }
 
     public struct Bounds
@@ -140,32 +149,11 @@ namespace UnityEngine
         public Vector3 min => m_Center - m_Extents;
         public Vector3 max => m_Center + m_Extents;
 
-        public void SetMinMax(Vector3 min, Vector3 max)
-        {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y
-                && point.z >= lo.z && point.z <= hi.z;
-        }
-
         public bool Intersects(Bounds other)
         {
             Vector3 lo = min, hi = max, otherLo = other.min, otherHi = other.max;
             return lo.x <= otherHi.x && hi.x >= otherLo.x && lo.y <= otherHi.y && hi.y >= otherLo.y
                 && lo.z <= otherHi.z && hi.z >= otherLo.z;
-        }
-
-        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
         }
 
         public override string ToString() =>

@@ -40,7 +40,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Component> startQueue = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
+        static readonly List<Object> destroyQueue = new List<Object>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly Dictionary<Type, bool> plainStructs = new Dictionary<Type, bool>();
         static bool loaded;
@@ -353,22 +353,15 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void QueueDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.scaledTime + Math.Max(0f, t)));
+        internal static void QueueDestroy(Object obj) => destroyQueue.Add(obj);
 
         static void FlushDestroys()
         {
-            for (bool any = true; any;)
+            while (destroyQueue.Count > 0)
             {
-                any = false;
-                for (int i = 0; i < destroyQueue.Count; i++)
-                    if (destroyQueue[i].at <= Time.scaledTime + 1e-6)
-                    {
-                        Object obj = destroyQueue[i].obj;
-                        destroyQueue.RemoveAt(i);
-                        DestroyNow(obj);
-                        any = true;
-                        break;
-                    }
+                Object obj = destroyQueue[0];
+                destroyQueue.RemoveAt(0);
+                DestroyNow(obj);
             }
         }
 
@@ -430,11 +423,11 @@ namespace UnityEngine
             return co;
         }
 
-        // Stops the owner's coroutine given as a Coroutine or its IEnumerator, or all of them for null.
-        internal static void StopCoroutines(MonoBehaviour owner, object which)
+        // Stops the owner's given coroutine, or all of them for null.
+        internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
         {
             foreach (Coroutine co in coroutines)
-                if (co.owner == (object)owner && (which == null || which == co || which == co.routine))
+                if (co.owner == (object)owner && (which == null || which == co))
                     co.done = true;
         }
 

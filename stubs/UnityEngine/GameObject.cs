@@ -20,8 +20,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New GameObject") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -32,7 +30,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
         public bool activeSelf => m_Active;
 
         public bool activeInHierarchy
@@ -71,22 +68,12 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (c.GetType().Name == type || c.GetType().FullName == type)
-                    return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             Collect(this, typeof(T), false, true, list);
             return list.ToArray();
         }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
@@ -123,8 +110,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -165,21 +150,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string first = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject go in Engine.SceneObjects())
-                {
-                    if (!(go.m_Transform.m_Parent is null) || go.name != first)
-                        continue;
-                    Transform t = slash < 0 ? go.m_Transform : go.m_Transform.Find(path.Substring(slash + 1));
-                    if (!(t is null) && t.m_GameObject.activeInHierarchy)
-                        return t.m_GameObject;
-                }
-                return null;
-            }
             foreach (GameObject go in Engine.SceneObjects())
                 if (go.name == name && go.activeInHierarchy)
                     return go;

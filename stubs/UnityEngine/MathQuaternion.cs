@@ -91,12 +91,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = MathF.Min(MathF.Abs(Dot(a, b)), 1f);
-            return dot > 0.999999f ? 0f : MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -215,9 +209,6 @@ namespace UnityEngine
                 2f * (xz - wy) * v.x + 2f * (yz + wx) * v.y + (1f - 2f * (xx + yy)) * v.z);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -233,18 +224,6 @@ namespace UnityEngine
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
-
-        public static Matrix4x4 zero => new Matrix4x4();
-
-        public static Matrix4x4 identity
-        {
-            get
-            {
-                Matrix4x4 m = new Matrix4x4();
-                m.m00 = m.m11 = m.m22 = m.m33 = 1f;
-                return m;
-            }
-        }
 
         public float this[int row, int column]
         {
@@ -318,56 +297,6 @@ namespace UnityEngine
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives the zero matrix.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                Matrix4x4 a = this;
-                Matrix4x4 inv = identity;
-                for (int column = 0; column < 4; column++)
-                {
-                    int pivot = column;
-                    for (int row = column + 1; row < 4; row++)
-                    {
-                        if (MathF.Abs(a[row, column]) > MathF.Abs(a[pivot, column]))
-                        {
-                            pivot = row;
-                        }
-                    }
-                    if (a[pivot, column] == 0f)
-                    {
-                        return zero;
-                    }
-                    for (int k = 0; k < 4; k++)
-                    {
-                        (a[column, k], a[pivot, k]) = (a[pivot, k], a[column, k]);
-                        (inv[column, k], inv[pivot, k]) = (inv[pivot, k], inv[column, k]);
-                    }
-                    float scale = 1f / a[column, column];
-                    for (int k = 0; k < 4; k++)
-                    {
-                        a[column, k] *= scale;
-                        inv[column, k] *= scale;
-                    }
-                    for (int row = 0; row < 4; row++)
-                    {
-                        float factor = a[row, column];
-                        if (row == column || factor == 0f)
-                        {
-                            continue;
-                        }
-                        for (int k = 0; k < 4; k++)
-                        {
-                            a[row, k] -= factor * a[column, k];
-                            inv[row, k] -= factor * inv[column, k];
-                        }
-                    }
-                }
-                return inv;
-            }
-        }
 
         public bool Equals(Matrix4x4 other)
         {

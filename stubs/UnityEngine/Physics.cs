@@ -89,14 +89,12 @@ namespace UnityEngine
             var startPositions = bodies.Select(b => b.transform.position).ToList();
             var startRotations = bodies.Select(b => b.transform.rotation).ToList();
             var moves = new Dictionary<Rigidbody, Vector3>(ReferenceEqualityComparer.Instance);
-            var velocities = new Dictionary<Rigidbody, Vector3>(ReferenceEqualityComparer.Instance);
             for (int i = 0; i < bodies.Count; i++)
             {
                 Vector3 delta = bodies[i].Integrate(startPositions[i], startRotations[i], step);
                 if (!bodies[i].isKinematic)
                 {
                     moves[bodies[i]] = delta;
-                    velocities[bodies[i]] = bodies[i].velocity;
                 }
             }
 
@@ -147,8 +145,8 @@ namespace UnityEngine
             var previousContacts = contactPairs;
             triggerPairs = triggers;
             contactPairs = contacts;
-            Dispatch(previousTriggers, triggers, "OnTrigger", false, velocities);
-            Dispatch(previousContacts, contacts, "OnCollision", true, velocities);
+            Dispatch(previousTriggers, triggers, "OnTrigger", false);
+            Dispatch(previousContacts, contacts, "OnCollision", true);
         }
 
         static int Depth(Rigidbody body)
@@ -290,13 +288,13 @@ namespace UnityEngine
             return entry < exit && exit > 0f;
         }
 
-        static void Dispatch(Dictionary<PairKey, Pair> previous, Dictionary<PairKey, Pair> current, string prefix,
-            bool collision, Dictionary<Rigidbody, Vector3> velocities)
+        static void Dispatch(Dictionary<PairKey, Pair> previous, Dictionary<PairKey, Pair> current, string prefix, bool collision)
         {
             var events = new List<(Pair pair, string message)>();
             foreach (var entry in previous)
             {
-                if (!current.ContainsKey(entry.Key))
+                // Like Unity, no Exit for a pair whose collider was destroyed, deactivated or disabled.
+                if (!current.ContainsKey(entry.Key) && !Gone(entry.Value.a) && !Gone(entry.Value.b))
                 {
                     events.Add((entry.Value, prefix + "Exit"));
                 }
@@ -309,12 +307,11 @@ namespace UnityEngine
             {
                 if (collision)
                 {
-                    Vector3 va = Velocity(pair.bodyA, velocities), vb = Velocity(pair.bodyB, velocities);
                     bool exit = message.EndsWith("Exit");
                     var contactA = exit ? new ContactPoint[0] : new[] { new ContactPoint(pair.point, pair.normal) };
                     var contactB = exit ? new ContactPoint[0] : new[] { new ContactPoint(pair.point, -pair.normal) };
-                    Send(pair.a, pair.bodyA, message, new Collision(pair.b, pair.bodyB, vb - va, contactA));
-                    Send(pair.b, pair.bodyB, message, new Collision(pair.a, pair.bodyA, va - vb, contactB));
+                    Send(pair.a, pair.bodyA, message, new Collision(pair.b, pair.bodyB, contactA));
+                    Send(pair.b, pair.bodyB, message, new Collision(pair.a, pair.bodyA, contactB));
                 }
                 else
                 {
@@ -324,14 +321,7 @@ namespace UnityEngine
             }
         }
 
-        static Vector3 Velocity(Rigidbody body, Dictionary<Rigidbody, Vector3> velocities)
-        {
-            if (body == null)
-            {
-                return Vector3.zero;
-            }
-            return velocities.TryGetValue(body, out Vector3 v) ? v : body.velocity;
-        }
+        static bool Gone(Collider c) => c == null || !c.enabled || !c.gameObject.activeInHierarchy;
 
         // To the collider's object and, when the Rigidbody is on another object, to the Rigidbody's too.
         static void Send(Collider self, Rigidbody body, string message, object value)

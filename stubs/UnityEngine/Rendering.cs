@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's rendering side: particles, renderers, camera, canvas, meshes, gizmos and
 // text assets (Unity's engine is not available here). Nothing is drawn; each keeps what it is told.
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -57,7 +56,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material;
     }
 
@@ -73,7 +71,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Camera : Behaviour
@@ -83,27 +80,6 @@ namespace UnityEngine
         public int pixelHeight = 1080;
 
         public float aspect => (float)pixelWidth / pixelHeight;
-
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (var cam in FindObjectsOfType<Camera>())
-                {
-                    if (!cam.enabled)
-                    {
-                        continue;
-                    }
-                    if (cam.CompareTag("MainCamera"))
-                    {
-                        return cam;
-                    }
-                    first ??= cam;
-                }
-                return first;
-            }
-        }
 
         // Perspective projection: x and y in pixels from the bottom-left corner, z the depth along the view.
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -217,12 +193,5 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset(string text)
-        {
-            this.text = text;
-        }
-
-        public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
     }
 }

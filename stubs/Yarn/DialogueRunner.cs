@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -140,11 +139,7 @@ namespace Yarn.Unity
                             }
                             break;
                         case CommandStatement command:
-                            object wait = DispatchCommand(command.text.Evaluate(this));
-                            if (wait != null)
-                            {
-                                yield return wait;
-                            }
+                            DispatchCommand(command.text.Evaluate(this));
                             break;
                         case SetStatement set:
                             variableStorage.SetValue(set.variable, set.value(this));
@@ -193,21 +188,15 @@ namespace Yarn.Unity
             dialogueUI.DialogueComplete();
         }
 
-        // Runs "<<name target args…>>" on the target GameObject's [YarnCommand("name")] method, or the
-        // built-in "<<wait seconds>>"; returns what the dialogue must wait for, or null.
-        object DispatchCommand(string text)
+        // Runs "<<name target args…>>" on the target GameObject's [YarnCommand("name")] method.
+        void DispatchCommand(string text)
         {
             string[] words = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            float seconds;
-            if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-            {
-                return new WaitForSeconds(seconds);
-            }
             GameObject target = words.Length >= 2 ? GameObject.Find(words[1]) : null;
             if (target == null)
             {
                 Debug.LogError("No object or method for the command <<" + text + ">>");
-                return null;
+                return;
             }
 
             var found = new List<(MonoBehaviour component, MethodInfo method)>();
@@ -229,7 +218,7 @@ namespace Yarn.Unity
                 Debug.LogError(found.Count == 0
                     ? "No method on " + words[1] + " is marked [YarnCommand(\"" + words[0] + "\")] for <<" + text + ">>"
                     : found.Count + " methods on " + words[1] + " are marked [YarnCommand(\"" + words[0] + "\")]; <<" + text + ">> needs exactly one");
-                return null;
+                return;
             }
 
             var (owner, command) = found[0];
@@ -249,24 +238,17 @@ namespace Yarn.Unity
             {
                 Debug.LogError(owner.GetType().Name + "." + command.Name + " takes " + parameters.Length
                     + " parameters, but <<" + text + ">> gives " + arguments.Length + " strings");
-                return null;
+                return;
             }
 
-            object result;
             try
             {
-                result = command.Invoke(owner, call);
+                command.Invoke(owner, call);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException);
-                return null;
             }
-            if (result is IEnumerator routine)
-            {
-                return StartCoroutine(routine);
-            }
-            return result as Coroutine;
         }
 
         Value IContext.GetVariable(string name)

@@ -118,7 +118,7 @@ namespace Yarn
                     switch (keyword)
                     {
                         case "set":
-                            Match set = Regex.Match(rest, @"^(\$\w+)\s*(?:to\b|=)\s*(.+)$");
+                            Match set = Regex.Match(rest, @"^(\$\w+)\s*to\b\s*(.+)$");
                             if (!set.Success)
                             {
                                 throw new FormatException("expected <<set $variable to value>>");
@@ -290,13 +290,9 @@ namespace Yarn
         }
     }
 
-    // Recursive descent over: or, and, not/!, is/==/!=/</>/<=/>=, -, literals, $variables,
-    // function(calls) and parentheses.
+    // Recursive descent over: and, is, not, -, literals, $variables and function(calls).
     internal sealed class ExpressionParser
     {
-        static readonly string[] twoCharacterOperators = { "==", "!=", "<=", ">=", "&&", "||" };
-        static readonly string[] comparisons = { "is", "==", "!=", "<", ">", "<=", ">=" };
-
         readonly string source;
         readonly List<string> tokens;
         int position;
@@ -310,7 +306,7 @@ namespace Yarn
         public static Expression Parse(string text)
         {
             var parser = new ExpressionParser(text);
-            Expression expression = parser.Or();
+            Expression expression = parser.And();
             if (parser.position < parser.tokens.Count)
             {
                 throw parser.Unexpected();
@@ -364,11 +360,7 @@ namespace Yarn
                     {
                     }
                 }
-                else if (i + 1 < text.Length && Array.IndexOf(twoCharacterOperators, text.Substring(i, 2)) >= 0)
-                {
-                    i += 2;
-                }
-                else if ("()<>!,-".IndexOf(c) >= 0)
+                else if ("(),-".IndexOf(c) >= 0)
                 {
                     i++;
                 }
@@ -381,21 +373,10 @@ namespace Yarn
             return tokens;
         }
 
-        Expression Or()
-        {
-            Expression left = And();
-            while (Accept("or") || Accept("||"))
-            {
-                Expression first = left, second = And();
-                left = c => new Value(first(c).AsBool || second(c).AsBool);
-            }
-            return left;
-        }
-
         Expression And()
         {
             Expression left = Comparison();
-            while (Accept("and") || Accept("&&"))
+            while (Accept("and"))
             {
                 Expression first = left, second = Comparison();
                 left = c => new Value(first(c).AsBool && second(c).AsBool);
@@ -406,26 +387,17 @@ namespace Yarn
         Expression Comparison()
         {
             Expression left = Unary();
-            if (position >= tokens.Count || Array.IndexOf(comparisons, tokens[position]) < 0)
+            if (!Accept("is"))
             {
                 return left;
             }
-            string op = tokens[position++];
             Expression right = Unary();
-            switch (op)
-            {
-                case "<": return c => new Value(left(c).AsNumber < right(c).AsNumber);
-                case ">": return c => new Value(left(c).AsNumber > right(c).AsNumber);
-                case "<=": return c => new Value(left(c).AsNumber <= right(c).AsNumber);
-                case ">=": return c => new Value(left(c).AsNumber >= right(c).AsNumber);
-                case "!=": return c => new Value(!AreEqual(left(c), right(c)));
-                default: return c => new Value(AreEqual(left(c), right(c)));
-            }
+            return c => new Value(AreEqual(left(c), right(c)));
         }
 
         Expression Unary()
         {
-            if (Accept("not") || Accept("!"))
+            if (Accept("not"))
             {
                 Expression operand = Unary();
                 return c => new Value(!operand(c).AsBool);
@@ -445,12 +417,6 @@ namespace Yarn
                 throw new FormatException("'" + source + "' ends too early");
             }
             string token = tokens[position++];
-            if (token == "(")
-            {
-                Expression inner = Or();
-                Expect(")");
-                return inner;
-            }
             Value constant = null;
             if (token[0] == '"')
             {
@@ -489,7 +455,7 @@ namespace Yarn
                 {
                     do
                     {
-                        parameters.Add(Or());
+                        parameters.Add(And());
                     }
                     while (Accept(","));
                     Expect(")");
