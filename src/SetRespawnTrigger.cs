@@ -10,7 +10,7 @@ public class SetRespawnTrigger : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        PlayerController player = PlayerOf(other);
+        PlayerController player = other.GetComponentInParent<PlayerController>();
         if (player != null)
         {
             player.inSetRespawnTrigger = this;
@@ -21,22 +21,10 @@ public class SetRespawnTrigger : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        PlayerController player = PlayerOf(other);
+        PlayerController player = other.GetComponentInParent<PlayerController>();
         if (player != null && player.inSetRespawnTrigger == this)
         {
             player.inSetRespawnTrigger = null;
         }
-    }
-
-    static PlayerController PlayerOf(Collider other)
-    {
-        BoardController board = other.GetComponentInParent<BoardController>();
-        if (board == null)
-        {
-            return null;
-        }
-
-        PlayerController player = board.GetComponentInParent<PlayerController>();
-        return player != null && player.board == board ? player : null;
     }
 }
