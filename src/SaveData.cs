@@ -89,8 +89,8 @@ public class SaveData : MonoBehaviour, ISaveData
 
             int childIndex = 0;
             // The saved names are assumed to follow the scene's child order. Children skipped
-            // while searching for the next saved name were collected and are destroyed. Children
-            // after the last saved name are kept.
+            // while searching for the next saved name, or left after the last one, were collected
+            // and are destroyed.
             for (int i = 0; i < collectableArraySize; i++)
             {
                 string collectableName = reader.ReadLine();
@@ -101,6 +101,10 @@ public class SaveData : MonoBehaviour, ISaveData
                 }
 
                 childIndex++;
+            }
+            for (; childIndex < collectables.transform.childCount; childIndex++)
+            {
+                Destroy(collectables.transform.GetChild(childIndex).gameObject);
             }
         }
         catch (Exception e)

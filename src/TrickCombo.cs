@@ -52,6 +52,7 @@ public class TrickCombo
     public void Clear()
     {
         combo.Clear();
+        grinds = 0;
         // Resetting lastSpellIndex keeps the next spell's strength from being measured against a
         // combo that is gone.
         lastSpellIndex = 0;

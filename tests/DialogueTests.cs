@@ -87,13 +87,16 @@ namespace Tests
             Assert.Equal("GO!", Find<Text>("RaceTimer").text);
             play.Run("move 0 1", "wait 215", "move 0 0", "goto Tony", "wait 10");
             Assert.Contains("You beat it!", play.Run("wait 60"));
-            play.Run("press jump", "wait 60");
+            Assert.Contains("Wwise: post Play_Quest_Complete on Tony", play.Run("press jump", "wait 60"));
             Assert.Equal("Grounded", play.state);
             Assert.True(Var("$park").AsBool);
             Assert.InRange(Var("$parkBest").AsNumber, 2f, 6f);
             Assert.Equal("", Find<Text>("RaceTimer").text);
             Assert.False(Find<NPC>("Tony").hasQuest);
             Assert.Null(LiveCam);
+            string again = play.Run("press talk", "wait 60", "press jump", "wait 60");
+            Assert.Contains("You beat it!", again);
+            Assert.DoesNotContain("Play_Quest_Complete", again);
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace Tests
         public void GrindsFollowAndHandOverAndFiveInARowTellTheGuide()
         {
             using var play = new Play();
+            play.Run("goto RailRunUp", "revert", "move 0 1", "wait 480", "move 0 0");
             play.Run("goto DeliaT", "wait 30", "press talk", "wait 60", "press jump", "wait 30",
                 "goto RailRunUp", "revert", "move 0 1", "wait 75");
             var grinding = play.player.grindingState;

@@ -185,6 +185,7 @@ namespace Tests
         [InlineData("Park|0|1|$v|2,True", "")]
         [InlineData("Start|2|Card2|Card3|1|$v|2,True", "Card2 Card3")]
         [InlineData("Park|many|1|$v|2,True", "Card1 Card2 Card3")]
+        [InlineData("Park|1|Card1|1|$v|2,True", "Card1")]
         public void SaveData_ReadMatchesCardsInOrder(string file, string left)
         {
             using var play = new Play();

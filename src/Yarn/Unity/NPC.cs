@@ -282,7 +282,8 @@ namespace Yarn.Unity
         [YarnCommand("doneQuest")]
         public void doneQuest()
         {
-            if (hasQuest) {
+            // Talking hides hasQuest during the talk; the quest mark still shows an open quest.
+            if (quest.enabled) {
                 completeQuestSound();
             }
             hasQuest = false;
