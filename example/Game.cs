@@ -91,6 +91,20 @@ namespace Example
                 case "overlay":
                     Steamworks.SteamClient.RaiseOverlay(arg == "on");
                     break;
+                case "combine":
+                    var combiner = GameObject.Find(arg).GetComponent<MeshCombiner>();
+                    combiner.Combine();
+                    Console.WriteLine($"{arg}: {combiner.GetComponent<MeshFilter>().mesh.vertices.Length} vertices, " +
+                                      $"material {combiner.GetComponent<MeshRenderer>().material.name}");
+                    break;
+                case "uncombine":
+                    var combined = GameObject.Find(arg).transform;
+                    combined.GetComponent<MeshCombiner>().Revert();
+                    for (int i = 0; i < combined.childCount; i++)
+                    {
+                        Console.WriteLine($"{combined.GetChild(i).name} active: {combined.GetChild(i).gameObject.activeSelf}");
+                    }
+                    break;
                 case "status":
                     Console.Write(Status());
                     break;

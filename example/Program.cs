@@ -17,7 +17,7 @@ namespace Example
             var game = new Game(folder, newGame);
             Console.WriteLine("Scene loaded. Commands: wait N, move X Y, pedal|brake|jump|talk|tag|tada|grind|manual on|off, " +
                               "press NAME, revert, pause, help, spray left|right, save, restore, goto NAME, set CONTROL VALUE, " +
-                              "overlay on|off, status, quit");
+                              "overlay on|off, combine|uncombine NAME, status, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {

@@ -390,12 +390,13 @@ namespace Example
 
         static void BuildRails()
         {
-            // A run-up on the ledge, two joined rails, then four more, each a little lower, so
-            // dropping off one end lands on the next: five grinds in a row. Each trigger stops a metre
-            // short of its rail's ends, so a board entering it is already over the rail.
+            // A run-up on the ledge, two joined rails 2 m clear of the ledge's face, then four more, each
+            // a little lower, so dropping off one end lands on the next: five grinds in a row. Each
+            // trigger stops a metre short of its rail's ends, so a board entering it is already over
+            // the rail.
             Make("RailRunUp", null, new Vector3(6, 2.2f, -4));
             GrindRail previous = null;
-            float y = 1.9f, z = 10.5f;
+            float y = 1.9f, z = 12f;
             for (int i = 1; i <= 6; i++)
             {
                 var railObject = Make("Rail" + i, null, new Vector3(6, y, z));
@@ -421,7 +422,8 @@ namespace Example
         {
             var npc = Npc(name, position, name);
             Box(npc.gameObject, new Vector3(30, 6, 30), true);
-            Fx("Poof", npc.transform);
+            // First, so the guide's GetComponentInChildren finds its poof before the NPC's effects.
+            Fx("Poof", npc.transform).transform.SetAsFirstSibling();
             var delia = npc.gameObject.AddComponent<DeliaManager>();
             delia.location = location;
             var model = npc.transform.Find("Model").gameObject;
@@ -556,7 +558,9 @@ namespace Example
             item.controlsImage = Make("Controls", display.transform).AddComponent<Image>();
             Label("Text", display.transform, "");
             manager.displayPrefab = Engine.MakePrefab(display);
-            manager.sections.Add(Section("checkpoints", TutorialTask.SetCheckpoint, TutorialTask.GoToCheckpoint, TutorialTask.Grind));
+            manager.sections.Add(Section("checkpoints", TutorialTask.SetCheckpoint, TutorialTask.GoToCheckpoint, TutorialTask.Grind,
+                TutorialTask.Push, TutorialTask.MoveAround, TutorialTask.Brake, TutorialTask.Ollie, TutorialTask.HighJump,
+                TutorialTask.Kickflip, TutorialTask.Backflip, TutorialTask.PopShuvit, TutorialTask.Tada, TutorialTask.Revert));
             manager.tasks.Add(Section("parkMagic", TutorialTask.RadicalRamp, TutorialTask.SpectacularSpeed));
             manager.tasks.Add(Section("marketMagic", TutorialTask.DaringDash, TutorialTask.FearlessFlight));
         }

@@ -92,7 +92,7 @@ namespace Tests
             Assert.True(Var("$park").AsBool);
             Assert.InRange(Var("$parkBest").AsNumber, 2f, 6f);
             Assert.Equal("", Find<Text>("RaceTimer").text);
-            Assert.False(Find<NPC>("Tony").hasQuest);
+            Assert.Equal((false, 10f), (Find<NPC>("Tony").hasQuest, Find<NPC>("Tony").bubbleRange));
             Assert.Null(LiveCam);
             string again = play.Run("press talk", "wait 60", "press jump", "wait 60");
             Assert.Contains("You beat it!", again);

@@ -32,6 +32,7 @@ namespace Tests
             using var play = new Play();
             play.Run("goto DeliaP", "wait 10");
             Assert.True(Model("DeliaP").activeSelf);
+            Assert.True(GameObject.Find("DeliaP").transform.Find("Poof").GetComponent<ParticleSystem>().isPlaying);
             play.Run("goto DeliaM", "wait 10");
             Assert.False(Model("DeliaP").activeSelf);
             Assert.True(Model("DeliaM").activeSelf);
@@ -190,15 +191,15 @@ namespace Tests
         {
             using var play = new Play();
             play.Run("goto DeliaT", "wait 10", "press talk", "wait 120", "press jump", "wait 60");
-            Assert.Equal("tasks: Set Checkpoint, Go To Checkpoint, Grind", Tasks(play));
+            Assert.StartsWith("tasks: Set Checkpoint, Go To Checkpoint, Grind, Push", Tasks(play));
             Assert.True(TutorialTaskManager.isActive);
             play.Run("save", "wait 1");
             var shown = Object.FindObjectsOfType<TutorialTaskDisplay>().Single(d => d.isCompleted);
             Assert.Equal(Color.yellow, shown.GetComponent<Image>().color);
             play.Run("restore", "wait 15");
             Assert.Equal(0.75f, shown.GetComponent<CanvasGroup>().alpha);
-            Assert.Equal("tasks: Set Checkpoint (done), Go To Checkpoint (done), Grind", Tasks(play));
-            play.Run("goto RailRunUp", "revert", "wait 5", "move 0 1", "wait 260");
+            Assert.StartsWith("tasks: Set Checkpoint (done), Go To Checkpoint (done), Grind,", Tasks(play));
+            play.Run("goto RailRunUp", "revert", "wait 5", "move 0 1", "wait 280");
             Assert.True(Flag(play, "$longGrind"));
             Assert.Equal("tasks: -", Tasks(play));
         }

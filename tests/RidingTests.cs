@@ -15,17 +15,8 @@ namespace Tests
             return done();
         }
 
-        static void ShowSection(params TutorialTask[] tasks)
-        {
-            var manager = UnityEngine.Object.FindObjectOfType<TutorialTaskManager>();
-            var section = new TutorialTaskManager.Section { name = "riding" };
-            foreach (TutorialTask task in tasks)
-            {
-                section.tasks.Add(new TutorialTaskManager.Task { task = task });
-            }
-            manager.sections.Add(section);
-            manager.SetTutorialSection("riding");
-        }
+        // DeliaT's quest shows the tutorial section with the riding tasks.
+        static void StartTutorial(Play play) => play.Run("goto DeliaT", "wait 10", "press talk", "wait 120", "press jump", "wait 60");
 
         static string Combo(Play play) => play.player.hud.comboDisplay.text.text;
 
@@ -50,11 +41,11 @@ namespace Tests
         public void HoldJumpToCrouchReleaseToJump()
         {
             using var play = new Play();
-            ShowSection(TutorialTask.Ollie, TutorialTask.HighJump);
+            StartTutorial(play);
             play.Run("wait 20", "press jump", "wait 5");
             Assert.Equal("Jumping", play.state);
             float ollie = play.player.board.velocity.y;
-            Assert.Contains("tasks: Ollie (done), High Jump\n", play.Run("status"));
+            Assert.Contains("Ollie (done), High Jump,", play.Run("status"));
             Assert.True(Until(play, () => play.state == "Grounded", 100));
             play.Run("jump on", "wait 60");
             Assert.Equal("Grounded", play.state);
@@ -107,7 +98,7 @@ namespace Tests
         public void RevertTurnsTheBoardRoundOnTheSpot()
         {
             using var play = new Play();
-            ShowSection(TutorialTask.Revert);
+            StartTutorial(play);
             play.Run("wait 20");
             Vector3 position = play.player.board.position, forward = play.player.board.forward;
             string output = play.Run("revert", "wait 1", "status");

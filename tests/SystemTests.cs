@@ -155,12 +155,10 @@ namespace Tests
             using var play = new Play();
             var houses = GameObject.Find("Houses").GetComponent<MeshCombiner>();
             GameObject[] children = { GameObject.Find("House0"), GameObject.Find("House1") };
-            houses.Combine();
-            Vector3[] vertices = houses.GetComponent<MeshFilter>().mesh.vertices;
-            Assert.Equal((8, new Vector3(9, 4, 1), new Vector3(-120, 0, 0)), (vertices.Length, vertices[6], houses.transform.position));
-            Assert.Equal("Brick", houses.GetComponent<MeshRenderer>().material.name);
+            Assert.Contains("Houses: 8 vertices, material Brick", play.Run("combine Houses"));
+            Assert.Equal((new Vector3(9, 4, 1), new Vector3(-120, 0, 0)), (houses.GetComponent<MeshFilter>().mesh.vertices[6], houses.transform.position));
             Assert.All(children, c => Assert.False(c.activeSelf));
-            houses.Revert();
+            Assert.Contains("House1 active: True", play.Run("uncombine Houses"));
             Assert.True(houses.GetComponent<MeshFilter>().mesh == null && houses.GetComponent<MeshRenderer>().material == null);
             Assert.All(children, c => Assert.True(c.activeSelf));
         }

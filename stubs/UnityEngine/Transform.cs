@@ -61,6 +61,12 @@ namespace UnityEngine
             Engine.HierarchyActivityChanged(m_GameObject, before);
         }
 
+        public void SetAsFirstSibling()
+        {
+            m_Parent.children.Remove(this);
+            m_Parent.children.Insert(0, this);
+        }
+
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public Vector3 position
