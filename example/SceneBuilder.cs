@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using AK.Wwise;
@@ -527,7 +528,7 @@ namespace Example
             var o = Make("Settings");
             var menu = o.AddComponent<SettingsMenu>();
             menu.resolution = Make("Resolution", o.transform).AddComponent<Dropdown>();
-            menu.resolution.AddOptions(new List<string> { "1280x720", "1920x1080", "2560x1440" });
+            menu.resolution.AddOptions(Screen.resolutions.Select(r => r.width + "x" + r.height).ToList());
             menu.resolution.value = 1;
             menu.quality = Make("Quality", o.transform).AddComponent<Dropdown>();
             menu.quality.AddOptions(new List<string> { "Low", "Medium", "High" });

@@ -36,6 +36,9 @@ public class SettingsMenu : MonoBehaviour
         // The values already in the controls (scene defaults, or a save loaded before this Start)
         // are applied once without saving.
         ResolutionDropdown(resolution.value);
+        Screen.fullScreen = fullscreen.isOn;
+        QualitySettings.vSyncCount = vsync.isOn ? 1 : 0;
+        QualitySettings.SetQualityLevel(quality.value);
         musicVolumeRTPC.SetGlobalValue(musicVolume.value);
         LoadSFXVolume(sfxVolume.value);
         ApplyFov(fov.value);
@@ -44,10 +47,10 @@ public class SettingsMenu : MonoBehaviour
         musicVolume.onValueChanged.AddListener(volume => { musicVolumeRTPC.SetGlobalValue(volume); changed = true; });
         sfxVolume.onValueChanged.AddListener(volume => { LoadSFXVolume(volume); changed = true; });
         fov.onValueChanged.AddListener(value => { ApplyFov(value); changed = true; });
+        fullscreen.onValueChanged.AddListener(isOn => { Screen.fullScreen = isOn; changed = true; });
+        vsync.onValueChanged.AddListener(isOn => { QualitySettings.vSyncCount = isOn ? 1 : 0; changed = true; });
+        quality.onValueChanged.AddListener(index => { QualitySettings.SetQualityLevel(index); changed = true; });
         // These have no place to apply to here; their controls hold the values that are saved.
-        fullscreen.onValueChanged.AddListener(_ => changed = true);
-        vsync.onValueChanged.AddListener(_ => changed = true);
-        quality.onValueChanged.AddListener(_ => changed = true);
         controllerSensitivity.onValueChanged.AddListener(_ => changed = true);
         cameraSensitivity.onValueChanged.AddListener(_ => changed = true);
         motionBlur.onValueChanged.AddListener(_ => changed = true);
@@ -66,6 +69,8 @@ public class SettingsMenu : MonoBehaviour
     public void ResolutionDropdown(int index)
     {
         resIndex = index;
+        Resolution res = Screen.resolutions[index];
+        Screen.SetResolution(res.width, res.height, fullscreen.isOn);
         // Keeps the dropdown in step when the index comes from the save file.
         if (resolution.value != index)
         {

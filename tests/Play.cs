@@ -15,14 +15,18 @@ namespace Tests
     {
         public readonly string folder;
         public readonly Game game;
+        // What the game printed while the scene was built and loaded.
+        public readonly string started;
         readonly TextWriter console = Console.Out;
 
         public Play(bool newGame = true, string folder = null)
         {
             this.folder = folder ?? Directory.CreateTempSubdirectory("mtg").FullName;
-            Console.SetOut(TextWriter.Null);
+            var output = new StringWriter();
+            Console.SetOut(output);
             game = new Game(this.folder, newGame);
             Console.SetOut(console);
+            started = output.ToString();
         }
 
         public PlayerController player => game.player;

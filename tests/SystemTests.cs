@@ -62,9 +62,13 @@ namespace Tests
         public void Settings_ApplySaveAndComeBack()
         {
             using var play = new Play();
-            play.Run("set fov 80", "set sfxVolume 40", "wait 1");
+            string applied = play.Run("set fov 80", "set sfxVolume 40", "set resolution 0", "set fullscreen false", "set quality 0", "wait 1");
             Assert.Equal(80, play.player.playerCamera.camera.fieldOfView);
+            Assert.Contains("Screen: 1280x720 windowed", applied);
+            Assert.Contains("QualitySettings: level 0", applied);
             using var next = new Play(true, play.folder);
+            Assert.Contains("Screen: 1280x720 windowed", next.started);
+            Assert.Contains("QualitySettings: level 0", next.started);
             Assert.Equal(80, next.player.playerCamera.camera.fieldOfView);
             Assert.Equal(40, Object.FindObjectOfType<SettingsMenu>().sfxVolumeRTPC.GetGlobalValue());
         }
