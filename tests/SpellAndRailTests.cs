@@ -30,9 +30,8 @@ namespace Tests
         {
             using var play = new Play();
             play.Run("goto RailRunUp", "revert", "move 0 1", "wait 480", "move 0 0");
-            var body = play.player.board.body;
-            (body.position, body.velocity) = (new Vector3(6, 2.1f, 30), new Vector3(0, 0, -10));
-            play.Run("wait 200");
+            // Rides back along the rails and ollies onto Rail2 heading for the ledge.
+            play.Run("goto ChallengeZone", "move 0 1", "wait 137", "move -1 1", "wait 20", "move 0 1", "jump on", "wait 5", "jump off", "wait 200");
             Assert.Equal(("Rail1", "Grounded"), (play.player.grindingState.rail.name, play.state));
             play.Run("goto DeliaT", "wait 30", "press talk", "wait 60", "press jump", "wait 30",
                 "goto RailRunUp", "revert", "move 0 1", "wait 75");
