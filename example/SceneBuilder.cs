@@ -391,10 +391,10 @@ namespace Example
 
         static void BuildRails()
         {
-            // A run-up on the ledge, two joined rails 2 m clear of the ledge's face, then four more, each
-            // a little lower, so dropping off one end lands on the next: five grinds in a row. Each
-            // trigger stops a metre short of its rail's ends, so a board entering it is already over
-            // the rail.
+            // A run-up on the ledge, two joined rails 2 m clear of the ledge's face, then four more,
+            // each a little lower, so dropping off one end lands on the next: five grinds in a row.
+            // Each trigger stops a metre short of its rail's ends, so a board entering it is already
+            // over the rail.
             Make("RailRunUp", null, new Vector3(6, 2.2f, -4));
             GrindRail previous = null;
             float y = 1.9f, z = 12f;

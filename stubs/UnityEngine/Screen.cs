@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Screen, Resolution and QualitySettings (Unity's engine and the display
-// device are not available here). The screen keeps what it is set to and prints it, as the Wwise
-// stand-in prints what is posted; its modes are the device's list.
+// device are not available here). The screen keeps what it is set to and prints it, and the quality
+// settings print what is set, as the Wwise stand-in prints what is posted; the screen's modes are
+// the device's list.
 namespace UnityEngine
 {
     public struct Resolution
@@ -23,7 +24,6 @@ namespace UnityEngine
 
         public static bool fullScreen
         {
-            get => full;
             set
             {
                 full = value;
@@ -43,16 +43,9 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int vSync;
-
         public static int vSyncCount
         {
-            get => vSync;
-            set
-            {
-                vSync = value;
-                Debug.Log("QualitySettings: vSyncCount " + value);
-            }
+            set => Debug.Log("QualitySettings: vSyncCount " + value);
         }
 
         public static void SetQualityLevel(int index) => Debug.Log("QualitySettings: level " + index);
