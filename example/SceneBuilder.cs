@@ -423,8 +423,9 @@ namespace Example
         {
             var npc = Npc(name, position, name);
             Box(npc.gameObject, new Vector3(30, 6, 30), true);
-            // First, so the guide's GetComponentInChildren finds its poof before the NPC's effects.
-            Fx("Poof", npc.transform).transform.SetAsFirstSibling();
+            // Right after the popup, which NPC keeps as child 0, so the guide's GetComponentInChildren
+            // finds its poof before the NPC's effects.
+            Fx("Poof", npc.transform).transform.SetSiblingIndex(1);
             var delia = npc.gameObject.AddComponent<DeliaManager>();
             delia.location = location;
             var model = npc.transform.Find("Model").gameObject;

@@ -30,7 +30,9 @@ namespace Tests
         public void ParkGuideShowsNearbyAndCallsBackAfterRampBoost()
         {
             using var play = new Play();
-            play.Run("goto DeliaP", "wait 10");
+            string near = play.Run("goto DeliaP", "wait 10");
+            Assert.Contains("Wwise: post Play_Speech_Bubble on DeliaP", near);
+            Assert.DoesNotContain("Exception", near);
             Assert.True(Model("DeliaP").activeSelf);
             Assert.True(GameObject.Find("DeliaP").transform.Find("Poof").GetComponent<ParticleSystem>().isPlaying);
             play.Run("goto DeliaM", "wait 10");

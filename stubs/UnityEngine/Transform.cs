@@ -61,10 +61,10 @@ namespace UnityEngine
             Engine.HierarchyActivityChanged(m_GameObject, before);
         }
 
-        public void SetAsFirstSibling()
+        public void SetSiblingIndex(int index)
         {
             m_Parent.children.Remove(this);
-            m_Parent.children.Insert(0, this);
+            m_Parent.children.Insert(index, this);
         }
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
