@@ -250,8 +250,13 @@ namespace Example
             graffiti.currentSpray = -1;
             var spells = playerObject.GetComponent<SpellCaster>();
             spells.rampPrefab = Prefab("Ramp", new Vector3(6, 0.5f, 4), false, "ramp");
-            spells.speedZone = Prefab("SpeedZone", new Vector3(4, 2, 8), true, "Untagged");
-            spells.speedZone.AddComponent<ForceTrigger>().force = 40;
+            // The spells spawn their prefabs a quarter turn left of the board, so the zone's push
+            // sits on a child turned back to face along the ride.
+            var zone = Make("Zone", Make("SpeedZone").transform);
+            zone.transform.localRotation = Quaternion.Euler(0, 90, 0);
+            Box(zone, new Vector3(4, 2, 8), true);
+            zone.AddComponent<ForceTrigger>().force = 40;
+            spells.speedZone = Engine.MakePrefab(zone.transform.parent.gameObject);
             spells.bouncePad = Prefab("BouncePad", new Vector3(4, 0.3f, 4), false, "Untagged");
             spells.superRamp = Prefab("SuperRamp", new Vector3(8, 0.5f, 6), false, "ramp");
 

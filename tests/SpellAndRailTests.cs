@@ -184,6 +184,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SpeedZoneSpellPushesAlongTheRide()
+        {
+            using var play = new Play();
+            play.Run("goto Tony", "move 0 1", "wait 200");
+            var body = play.player.board.body;
+            play.player.spells.nextSpell = new SpellInfo(MagicSpell.CreateSpeed, 1);
+            play.player.spells.CastSpellFromAnimation();
+            play.Run("wait 40");
+            Assert.Equal(40, body.position.x, 2);
+            Assert.True(body.velocity.z > 30, body.velocity.ToString());
+        }
+
+        [Fact]
         public void CyclerRunsItsUptimeThenCoolsDown()
         {
             using var play = new Play();
