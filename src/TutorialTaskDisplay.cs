@@ -18,10 +18,14 @@ public class TutorialTaskDisplay : MonoBehaviour
         controlsImage.sprite = sprite;
     }
 
-    void Start()
+    void Awake()
     {
         group = GetComponent<CanvasGroup>();
         image = GetComponent<Image>();
+    }
+
+    void Start()
+    {
         image.color = new Color(0.57f, 0.596f, 0.93f);
         text = GetComponentInChildren<Text>();
         string name = task.ToString();

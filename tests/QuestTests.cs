@@ -213,10 +213,13 @@ namespace Tests
             var manager = Object.FindObjectOfType<TutorialTaskManager>();
             TutorialTaskManager.CompleteTask(TutorialTask.RadicalRamp);
             manager.SetTutorialTask("parkMagic");
-            play.Run("wait 1");
+            // Completed in the frame the list is shown, before the items' Start.
             TutorialTaskManager.CompleteTask(TutorialTask.Grind);
             TutorialTaskManager.CompleteTask(TutorialTask.SpectacularSpeed);
+            play.Run("wait 20");
             Assert.Equal("tasks: Radical Ramp, Spectacular Speed (done)", Tasks(play));
+            var done = Object.FindObjectsOfType<TutorialTaskDisplay>().Single(d => d.isCompleted);
+            Assert.Equal(new Color(0.32f, 0.23f, 0.45f, 1.0f), done.GetComponent<Image>().color);
             Assert.False(TutorialTaskManager.isActive);
         }
 
