@@ -77,9 +77,10 @@ namespace Tests
         public void DeliaSEnablesPairSpellsAndTheEndSceneRidesRoundItsCircle()
         {
             using var play = new Play();
-            play.Run("goto DeliaS", "wait 30", "press talk", "wait 60", "press jump", "wait 60",
+            string printed = play.Run("goto DeliaS", "wait 30", "press talk", "wait 60", "press jump", "wait 60",
                 "jump on", "wait 5", "jump off", "wait 10", "press tag", "wait 30", "press tada", "wait 400", "press jump", "wait 10");
             Assert.True(play.player.combo.comboSpells);
+            Assert.Contains("Wwise: post Play_Quest_Complete on DeliaS", printed);
             play.Run("press talk", "wait 100");
             Vector3 center = GameObject.Find("EndScene").transform.position;
             Assert.Equal("Grounded", play.state);
