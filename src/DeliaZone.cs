@@ -44,8 +44,10 @@ public class DeliaZone : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Set for any collider entering, not only the skater.
-        inZone = true;  // Way for us to check if the player is in the zone
+        if (other.gameObject.name == "Skater")
+        {
+            inZone = true;  // Way for us to check if the player is in the zone
+        }
     }
 
     void OnTriggerExit(Collider other)
@@ -53,7 +55,7 @@ public class DeliaZone : MonoBehaviour
         if (other.gameObject.name == "Skater") // Put the challenge on reset if the player leaves the zone.
         {
             ResetZone();  
-            // ResetZone sets inZone false, so tricks aren't recorded until something enters again.
+            // ResetZone sets inZone false, so tricks aren't recorded until the skater enters again.
             StartCoroutine(LeftZone());
         }
     }

@@ -50,7 +50,7 @@ public class GrindRail : MonoBehaviour {
         if (velocity.magnitude < minimumSpeed)
             velocity = velocity.normalized * minimumSpeed;
 
-        if (dot > 0)
+        if (oneWay || dot > 0)
             rotation = Quaternion.LookRotation(axis, Vector3.up);
         else
             rotation = Quaternion.LookRotation(-axis, Vector3.up);

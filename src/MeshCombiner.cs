@@ -23,6 +23,7 @@ public class MeshCombiner : MonoBehaviour {
         CombineInstance[] combine = new CombineInstance[meshes.Length];
 
         Material mat = null;
+        int count = 0;
 
         for ( int i = 0; i < meshes.Length; i++ ) {
 
@@ -32,9 +33,10 @@ public class MeshCombiner : MonoBehaviour {
                 continue;
             }
 
-            combine[i].subMeshIndex = 0;
-            combine[i].mesh = meshes[i].sharedMesh;
-            combine[i].transform = meshes[i].transform.localToWorldMatrix;
+            combine[count].subMeshIndex = 0;
+            combine[count].mesh = meshes[i].sharedMesh;
+            combine[count].transform = meshes[i].transform.localToWorldMatrix;
+            count++;
 
             //Disable old children object
             meshes[i].gameObject.SetActive(false);
@@ -43,6 +45,9 @@ public class MeshCombiner : MonoBehaviour {
             mat = meshes[i].gameObject.GetComponent<MeshRenderer>().material;
 
         }
+
+        // Only the children's entries are merged.
+        System.Array.Resize(ref combine, count);
 
         //Update Mesh Filter
         transform.GetComponent<MeshFilter>().mesh = new Mesh();

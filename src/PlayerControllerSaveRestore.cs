@@ -142,7 +142,7 @@ public class PlayerControllerSaveRestore : MonoBehaviour
 
         Rigidbody rig = controller.board.body;
         rig.position = controller.respawnPoint.position;
-        rig.rotation = controller.respawnPoint.localRotation;
+        rig.rotation = controller.respawnPoint.rotation;
         rig.velocity = Vector3.zero;
         rig.angularVelocity = Vector3.zero;
         skater.Respawn();

@@ -238,5 +238,16 @@ namespace Tests
             Assert.Equal(!done, pigeon.hasQuest);
             Assert.False(pigeon.toFinishQuest);
         }
+
+        [Fact]
+        public void DoneQuestFinishesTheQuestOfAnNpcWithoutPopup()
+        {
+            using var play = new Play();
+            var npc = new GameObject("Mailbox").AddComponent<NPC>();
+            npc.oneliner = "";
+            play.Run("wait 1");
+            npc.doneQuest();
+            Assert.True(!npc.hasQuest && npc.toFinishQuest);
+        }
     }
 }

@@ -240,7 +240,7 @@ namespace Tests
         [Theory]
         [InlineData(3, 4, false, 0, 5, 1)]
         [InlineData(0, -5, false, 0, -5, -1)]
-        [InlineData(0, -5, true, 0, 5, -1)]
+        [InlineData(0, -5, true, 0, 5, 1)]
         [InlineData(0, 2, false, 8, 8, 1)]
         public void TheRailKeepsTheSpeedAlongItOneWayAndAboveItsMinimum(float x, float z, bool oneWay, float minimum, float along, float facing)
         {

@@ -159,7 +159,9 @@ namespace Tests
             using var play = new Play();
             var houses = GameObject.Find("Houses").GetComponent<MeshCombiner>();
             GameObject[] children = { GameObject.Find("House0"), GameObject.Find("House1") };
-            Assert.Contains("Houses: 8 vertices, material Brick", play.Run("combine Houses"));
+            string combined = play.Run("combine Houses");
+            Assert.Contains("Houses: 8 vertices, material Brick", combined);
+            Assert.DoesNotContain("Error", combined);
             Assert.Equal((new Vector3(9, 4, 1), new Vector3(-120, 0, 0)), (houses.GetComponent<MeshFilter>().mesh.vertices[6], houses.transform.position));
             Assert.All(children, c => Assert.False(c.activeSelf));
             Assert.Contains("House1 active: True", play.Run("uncombine Houses"));

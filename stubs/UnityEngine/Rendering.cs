@@ -148,6 +148,7 @@ namespace UnityEngine
             {
                 if (ci.mesh == null)
                 {
+                    Debug.LogError("CombineMeshes: a combine instance has no mesh");
                     continue;
                 }
                 int offset = verts.Count;

@@ -256,7 +256,7 @@ namespace Yarn.Unity
         [YarnCommand("setOneLinerRange")]
         public void setOneLinerRange(string range)
         {
-            bubbleRange = float.Parse(range);
+            bubbleRange = float.Parse(range, System.Globalization.CultureInfo.InvariantCulture);
             if (bubbleRange < 20f)
             {
                 trickResponseRange = 20f;
@@ -283,12 +283,15 @@ namespace Yarn.Unity
         public void doneQuest()
         {
             // Talking hides hasQuest during the talk; the quest mark still shows an open quest.
-            if (quest.enabled) {
+            // An NPC without a popup has no quest mark.
+            if (quest != null && quest.enabled) {
                 completeQuestSound();
             }
             hasQuest = false;
             toFinishQuest = true;
-            quest.enabled = false;
+            if (quest != null) {
+                quest.enabled = false;
+            }
             if (questPrompt != null)
             {
                 questPrompt.gameObject.SetActive(false);
