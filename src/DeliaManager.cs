@@ -87,7 +87,7 @@ public class DeliaManager : MonoBehaviour
             d.inQuest = true;
             if (d != this)
             {
-                d.diableMe();
+                d.disableMe();
             }
         }
         // Shows this guide even if the skater is outside its trigger.
@@ -153,11 +153,11 @@ public class DeliaManager : MonoBehaviour
     {
         if (other.name == "Skater" && !inQuest)
         {
-            diableMe();
+            disableMe();
         }
     }
 
-    private void diableMe()
+    private void disableMe()
     {
         // A vanish effect only plays if the model was visible.
         if (model.activeSelf && GetComponentInChildren<ParticleSystem>() != null)

@@ -9,8 +9,8 @@ public class DialogueToggle : MonoBehaviour
 {
     public GameObject border;
     public GameObject background;
-    private Image bo;
-    private Image ba;
+    private Image borderImage;
+    private Image backgroundImage;
 
     public Image prompt;
 
@@ -19,23 +19,23 @@ public class DialogueToggle : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        bo = border.GetComponent<Image>();
-        ba = background.GetComponent<Image>();
+        borderImage = border.GetComponent<Image>();
+        backgroundImage = background.GetComponent<Image>();
     }
 
     public void toggle(bool state)
     {
-        // Start must have run before toggle, or bo and ba are still null.
+        // Start must have run before toggle, or borderImage and backgroundImage are still null.
         if (!state)
         {
-            bo.enabled = false;
-            ba.enabled = false;
+            borderImage.enabled = false;
+            backgroundImage.enabled = false;
             prompt.enabled = false;
         }
         else
         {
-            bo.enabled = true;
-            ba.enabled = true;
+            borderImage.enabled = true;
+            backgroundImage.enabled = true;
             prompt.enabled = true;
         }
     }

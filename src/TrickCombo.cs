@@ -117,11 +117,11 @@ public class TrickCombo
 
     public SpellInfo CastSpell()
     {
-        if (GetSpell() is { } pSpell)
+        if (GetSpell() is { } spell)
         {
             // Strength is the number of tricks since the last cast; for example, a combo of 5
             // after a cast at length 2 gives strength 3.
-            SpellInfo info = new SpellInfo(pSpell, length - lastSpellIndex);
+            SpellInfo info = new SpellInfo(spell, length - lastSpellIndex);
             lastSpellIndex = length;
             return info;
         }

@@ -44,7 +44,7 @@ public class WizSpace : MonoBehaviour
 
         vars = GameObject.Find("DialogueRunner").GetComponent<InMemoryVariableStorage>();
 
-        GameObject s = GameObject.Find("Skater");
+        GameObject skater = GameObject.Find("Skater");
         pc = FindObjectOfType<PlayerController>();
         // '^' in inspector text becomes a line break, e.g. "Hi^there" shows on two lines.
         message = message.Replace('^', '\n');
@@ -55,16 +55,16 @@ public class WizSpace : MonoBehaviour
 
         // The four bubbles are shared children of the skater, so every WizSpace writes into the
         // same ones.
-        wizBubble = s.transform.Find("popup");
+        wizBubble = skater.transform.Find("popup");
         wizText =  wizBubble.GetChild(0).GetChild(0).Find("Text").GetComponent<Text>();
 
-        buckBubble = s.transform.Find("buckyPopup");
+        buckBubble = skater.transform.Find("buckyPopup");
         buckText = buckBubble.GetChild(0).GetChild(0).Find("Text").GetComponent<Text>();
 
-        wizBubbleAlt = s.transform.Find("popupR");
+        wizBubbleAlt = skater.transform.Find("popupR");
         wizTextAlt = wizBubbleAlt.GetChild(0).GetChild(0).Find("Text").GetComponent<Text>();
 
-        buckBubbleAlt = s.transform.Find("buckyPopupL");
+        buckBubbleAlt = skater.transform.Find("buckyPopupL");
         buckTextAlt = buckBubbleAlt.GetChild(0).GetChild(0).Find("Text").GetComponent<Text>();
 
         cam = GameObject.Find("Main Camera");

@@ -7,13 +7,13 @@ using Yarn.Unity;
 public class highlightBehavior : MonoBehaviour
 {
     private QuestStep questStep;
-    private GameObject cp;
+    private GameObject highlight;
     // Start is called before the first frame update
     void Start()
     {
         questStep = GetComponentInParent<QuestStep>();
         // Needs at least one child and a QuestStep on this object or a parent.
-        cp = transform.GetChild(0).gameObject;
+        highlight = transform.GetChild(0).gameObject;
     }
 
     // Update is called once per frame
@@ -21,10 +21,10 @@ public class highlightBehavior : MonoBehaviour
     {
         if (questStep.active)
         {
-            cp.SetActive(true);
+            highlight.SetActive(true);
         } else
         {
-            cp.SetActive(false);
+            highlight.SetActive(false);
         }
     }
 }

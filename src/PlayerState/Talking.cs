@@ -17,7 +17,7 @@ namespace PlayerState
 
         bool hasStartedDialog;
         int[] activeIndex;
-        int current;
+        int activeCount;
         GameObject[] popups;
 
         Quaternion originalOrientation;
@@ -50,14 +50,14 @@ namespace PlayerState
             
             popups = GameObject.FindGameObjectsWithTag("PopUp");
             activeIndex = new int[popups.Length];
-            // current counts the popups whose NPC was active; exit reactivates only those, using
+            // activeCount counts the popups whose NPC was active; exit reactivates only those, using
             // activeIndex.
-            current = 0;
+            activeCount = 0;
             for (int i = 0; i < popups.Length; i++){
                 NPC popupParent = popups[i].GetComponentInParent<NPC>();
                 if (popupParent.isActive){
-                    activeIndex[current] = i;
-                    current++;
+                    activeIndex[activeCount] = i;
+                    activeCount++;
                     popupParent.isActive = false;
                 }
             }
@@ -74,15 +74,15 @@ namespace PlayerState
             // The animated child's position is used when one exists, otherwise the NPC root
             // position.
             var npcPosition = interactable.transform.GetComponentInChildren<Animator>()?.transform?.position ?? interactable.transform.position;
-            var boardToNpcOffset = board.position - npcPosition;
+            var npcToBoard = board.position - npcPosition;
             // The offset is flattened and normalized, so only the horizontal direction from the
             // NPC to the board is kept.
-            boardToNpcOffset.y = 0;
-            boardToNpcOffset.Normalize();
+            npcToBoard.y = 0;
+            npcToBoard.Normalize();
 
             if (npc.transform.Find("WizKidStandHere") == null) {
                 // move player
-                if (npc.name != "EndManager" && npc.name != "Tony") board.body.MovePosition(npcPosition + boardToNpcOffset * distanceFromNpc);
+                if (npc.name != "EndManager" && npc.name != "Tony") board.body.MovePosition(npcPosition + npcToBoard * distanceFromNpc);
 
                 // choose camera position
                 if (interactable.activateCamera != null)
@@ -92,19 +92,19 @@ namespace PlayerState
                     {
                         // Look-at point is halfway between the NPC and the player's new spot,
                         // raised by 2 units.
-                        Vector3 centralLookAt = npcPosition + boardToNpcOffset * distanceFromNpc / 2;
+                        Vector3 centralLookAt = npcPosition + npcToBoard * distanceFromNpc / 2;
                         centralLookAt.y += 2;
                         // Atan2(x, z) gives the yaw facing along the offset; with Euler angles it
                         // turns Vector3.forward into that direction.
-                        float baseYaw = Mathf.Atan2(boardToNpcOffset.x, boardToNpcOffset.z) * Mathf.Rad2Deg;
-                        Vector3 offset1 = centralLookAt + Quaternion.Euler(cameraPitch, baseYaw + cameraYawOffset, 0) * Vector3.forward * cameraDistance;
-                        Vector3 offset2 = centralLookAt + Quaternion.Euler(cameraPitch, baseYaw - cameraYawOffset, 0) * Vector3.forward * cameraDistance;
+                        float baseYaw = Mathf.Atan2(npcToBoard.x, npcToBoard.z) * Mathf.Rad2Deg;
+                        Vector3 position1 = centralLookAt + Quaternion.Euler(cameraPitch, baseYaw + cameraYawOffset, 0) * Vector3.forward * cameraDistance;
+                        Vector3 position2 = centralLookAt + Quaternion.Euler(cameraPitch, baseYaw - cameraYawOffset, 0) * Vector3.forward * cameraDistance;
 
                         Vector3 cameraPosition = player.playerCamera.camera.transform.position;
                         // Of the two mirrored framings, the one nearer the current camera is
                         // picked, which keeps the camera move short.
-                        Vector3 bestOffset = Vector3.Distance(cameraPosition, offset1) < Vector3.Distance(cameraPosition, offset2) ? offset1 : offset2;
-                        interactable.activateCamera.transform.position = bestOffset;
+                        Vector3 bestPosition = Vector3.Distance(cameraPosition, position1) < Vector3.Distance(cameraPosition, position2) ? position1 : position2;
+                        interactable.activateCamera.transform.position = bestPosition;
                     }
                 }
             } else {
@@ -174,7 +174,7 @@ namespace PlayerState
                     }
                 }
             }
-            for (int i = 0; i < current; i++){
+            for (int i = 0; i < activeCount; i++){
                 if (popups[activeIndex[i]].GetComponentInParent<NPC>() != null){
                     popups[activeIndex[i]].GetComponentInParent<NPC>().isActive = true;
                 }

@@ -115,8 +115,8 @@ namespace Yarn.Unity
             comboRank = GameObject.Find("ComboRank");
             nametag = border.Find("Name");
 
-            var namebordeer = border.Find("NameBorder");
-            namebordeer.GetComponent<Image>().color = BorderColor;
+            var nameBorder = border.Find("NameBorder");
+            nameBorder.GetComponent<Image>().color = BorderColor;
             nametag.GetComponentInChildren<Text>().text = characterName;
             nametag.GetComponentInChildren<Text>().color = TextColor;
 
@@ -127,7 +127,7 @@ namespace Yarn.Unity
             // becomes s 0.55, v 0.68.
             nametag.GetComponent<Image>().color = Color.HSVToRGB(h, s*1.1f, v*.85f);
 
-            namebordeer.GetComponentInChildren<Text>().text = characterName;
+            nameBorder.GetComponentInChildren<Text>().text = characterName;
             borderText.text = oneliner;
             borderText.color = TextColor;
             border.GetChild(1).GetComponent<Image>().color = SpeechBubbleColor;
