@@ -7,12 +7,12 @@ public class SetSkateSoundTurning : MonoBehaviour
 {
     public AK.Wwise.RTPC Turning = new AK.Wwise.RTPC();
 
-    public void setTurnRTCP(float value)
+    public void setTurnRTPC(float value)
     {
         Turning.SetValue(gameObject, value);
     }
 
-    public void resetTurnRTCP()
+    public void resetTurnRTPC()
     {
         Turning.SetValue(gameObject, 0);
     }

@@ -329,7 +329,7 @@ public class SkaterController : MonoBehaviour
         {
             fx.SmokeCloud.Play();
 
-            // This also disables every capsule in the hierarchy, including the root's. Line 288
+            // This also disables every capsule in the hierarchy, including the root's. The next line
             // turns the root capsule back on, so the order matters.
             setRagdollColliders(false);
 
@@ -686,11 +686,11 @@ public class SkaterController : MonoBehaviour
 
         if (Mathf.Abs(tilt)>0.2)
         {
-            board.GetComponent<SetSkateSoundTurning>().setTurnRTCP(Mathf.Abs(tilt)*100.0f);
+            board.GetComponent<SetSkateSoundTurning>().setTurnRTPC(Mathf.Abs(tilt)*100.0f);
         }
         else
         {
-            board.GetComponent<SetSkateSoundTurning>().resetTurnRTCP();
+            board.GetComponent<SetSkateSoundTurning>().resetTurnRTPC();
         }
     }
 
@@ -833,7 +833,7 @@ public class SkaterController : MonoBehaviour
         // call on recovery.
         foreach (Rigidbody rb in GetComponentsInChildren(typeof(Rigidbody)))
         {
-            (rb as Rigidbody).isKinematic = newValue;
+            rb.isKinematic = newValue;
         }
 
         foreach (BodyPart part in bodyParts)

@@ -38,8 +38,8 @@ namespace AK.Wwise
 			{
 				// Query type: 2 reads the game object's value, 1 reads the global value when
 				// gameObject is null.
-				var i = gameObject ? 2 : 1;
-				var r = AkSoundEngine.GetRTPCValue(this.Id, gameObject, 0, out value, ref i);
+				var valueType = gameObject ? 2 : 1;
+				var r = AkSoundEngine.GetRTPCValue(this.Id, gameObject, AkSoundEngine.AK_INVALID_PLAYING_ID, out value, ref valueType);
 				Verify(r);
 			}
 
