@@ -90,10 +90,10 @@ public class Race : MonoBehaviour
                 racetext.text = time.ToString("F1");
             }
             // Keeps looker's own height so it only yaws toward the skater.
-            Vector3 targetPostition = new Vector3(player.skater.transform.position.x,
+            Vector3 targetPosition = new Vector3(player.skater.transform.position.x,
                                        looker.position.y,
                                        player.skater.transform.position.z);
-            looker.LookAt(targetPostition);
+            looker.LookAt(targetPosition);
         }
     }
 
@@ -200,7 +200,6 @@ public class Race : MonoBehaviour
                     checkpoints[i + 1].GetComponent<QuestStep>().setActive();
 
                     ParticleSystem nextPart = checkpoints[i + 1].GetComponent<ParticleSystem>();
-                    var newMain = nextPart.main;
                     nextPart.Play();
                 }
                 return;

@@ -39,18 +39,18 @@ public class SpellCaster : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps a two-trick combo to a spell; trick[1] is the latest trick and trick[0] the one before.
+    /// Maps a two-trick combo to a spell; tricks[1] is the latest trick and tricks[0] the one before.
     /// The array must hold at least two entries or indexing throws.
     /// </summary>
-    public static MagicSpell? GetAssociatedSpell(Trick[] trick)
+    public static MagicSpell? GetAssociatedSpell(Trick[] tricks)
     {
         // Pairs are symmetric for the combo spells, for example Kickflip then PopShuvit and
         // PopShuvit then Kickflip both give SuperDash. An unmatched earlier trick falls back to
         // the single-trick spell of the latest one.
-        switch (trick[1])
+        switch (tricks[1])
         {
             case Trick.Kickflip:
-                switch (trick[0])
+                switch (tricks[0])
                 {
                     case Trick.PopShuvit:
                         return MagicSpell.SuperDash;
@@ -62,7 +62,7 @@ public class SpellCaster : MonoBehaviour
                         return MagicSpell.Boost;
                 }
             case Trick.Backflip:
-                switch (trick[0])
+                switch (tricks[0])
                 {
                     case Trick.Kickflip:
                         return MagicSpell.CreateSpeed;
@@ -74,7 +74,7 @@ public class SpellCaster : MonoBehaviour
                         return MagicSpell.CreateRamp;
                 }
             case Trick.PopShuvit:
-                switch (trick[0])
+                switch (tricks[0])
                 {
                     case Trick.Kickflip:
                         return MagicSpell.SuperDash;
@@ -86,7 +86,7 @@ public class SpellCaster : MonoBehaviour
                         return MagicSpell.UpDash;
                 }
             case Trick.Spin180:
-                switch (trick[0])
+                switch (tricks[0])
                 {
                     case Trick.Kickflip:
                         return MagicSpell.SuperHelicopter;
@@ -204,18 +204,16 @@ public class SpellCaster : MonoBehaviour
 
     private void CastSpell(SpellInfo info)
     {
-        MagicSpell spell = info.spell;
-
-        switch (spell)
+        switch (info.spell)
         {
             case MagicSpell.CreateRamp:
             {
                 // Flattening the board direction keeps the spawn 10 units ahead at the same height
                 // even when the board is pitched, for example mid-ramp.
-                Vector3 spawnScalingDir = board.forward;
-                spawnScalingDir.y = 0.0f;
-                spawnScalingDir.Normalize();
-                Vector3 spawnPos = board.position + spawnScalingDir * 10.0f + Vector3.up * 1.5f;
+                Vector3 spawnDir = board.forward;
+                spawnDir.y = 0.0f;
+                spawnDir.Normalize();
+                Vector3 spawnPos = board.position + spawnDir * 10.0f + Vector3.up * 1.5f;
                 GameObject ramp = Instantiate(rampPrefab, spawnPos,
                     Quaternion.Euler(0, board.transform.eulerAngles.y - 90, 30));
                 // Strength counts the tricks since the last cast, so a strength of 3 triples the
@@ -331,10 +329,10 @@ public class SpellCaster : MonoBehaviour
 
             case MagicSpell.CreateSpeed:
             {
-                Vector3 spawnScalingDir = board.forward;
-                spawnScalingDir.y = 0.0f;
-                spawnScalingDir.Normalize();
-                Vector3 spawnPos = board.position + spawnScalingDir * 10.0f;
+                Vector3 spawnDir = board.forward;
+                spawnDir.y = 0.0f;
+                spawnDir.Normalize();
+                Vector3 spawnPos = board.position + spawnDir * 10.0f;
                 GameObject ramp = Instantiate(speedZone, spawnPos,
                     Quaternion.Euler(0, board.transform.eulerAngles.y - 90, 0));
                 ramp.transform.localScale *= info.strength; // Scale it with the strength
@@ -346,10 +344,10 @@ public class SpellCaster : MonoBehaviour
 
             case MagicSpell.CreateBounce:
             {
-                Vector3 spawnScalingDir = board.forward;
-                spawnScalingDir.y = 0.0f;
-                spawnScalingDir.Normalize();
-                Vector3 spawnPos = board.position + spawnScalingDir * 10.0f;
+                Vector3 spawnDir = board.forward;
+                spawnDir.y = 0.0f;
+                spawnDir.Normalize();
+                Vector3 spawnPos = board.position + spawnDir * 10.0f;
                 GameObject ramp = Instantiate(bouncePad, spawnPos, Quaternion.Euler(0, board.transform.eulerAngles.y - 90, 0));
                 ramp.transform.localScale *= info.strength; // Scale it with the strength
                 player.GetComponentInChildren<PostTrickEvent>().Play_Player_Combo();
@@ -358,10 +356,10 @@ public class SpellCaster : MonoBehaviour
 
             case MagicSpell.CreateCannon:
             {
-                Vector3 spawnScalingDir = board.forward;
-                spawnScalingDir.y = 0.0f;
-                spawnScalingDir.Normalize();
-                Vector3 spawnPos = board.position + spawnScalingDir * 10.0f + Vector3.up * 1.0f;
+                Vector3 spawnDir = board.forward;
+                spawnDir.y = 0.0f;
+                spawnDir.Normalize();
+                Vector3 spawnPos = board.position + spawnDir * 10.0f + Vector3.up * 1.0f;
                 GameObject ramp = Instantiate(superRamp, spawnPos, Quaternion.Euler(0, board.transform.eulerAngles.y - 90, 20));
                 ramp.transform.localScale *= info.strength; // Scale it with the strength
                 board.body.AddForce(board.transform.forward * 300.0f);

@@ -91,12 +91,12 @@ namespace PlayerState
 
             // Stabilize!
             Quaternion correctiveRotation = Quaternion.FromToRotation(board.transform.up, stabilizeDirection);
-            float angleOut;
-            Vector3 dummyAxis;
-            correctiveRotation.ToAngleAxis(out angleOut, out dummyAxis);
+            float angle;
+            Vector3 axis;
+            correctiveRotation.ToAngleAxis(out angle, out axis);
             // Adds spin toward upright in proportion to the tilt, e.g. 30 degrees at rate 2 adds
             // about 1.05 rad/s.
-            board.body.angularVelocity += dummyAxis * (angleOut * Mathf.Deg2Rad * stabilizeRate);
+            board.body.angularVelocity += axis * (angle * Mathf.Deg2Rad * stabilizeRate);
 
             skater.SetLandingVelocity(board.body.velocity.y);
 
@@ -128,7 +128,6 @@ namespace PlayerState
             {
                 //attempt to stay level in case the board it tilted
                 Vector3 resist = new Vector3(0, 0, 0);
-                Vector3 tilt = board.transform.InverseTransformDirection(board.body.velocity);
 
                 //if not rising fast, resist falling
                 if (board.body.velocity.y < 5)

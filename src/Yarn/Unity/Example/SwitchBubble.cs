@@ -30,35 +30,32 @@ namespace Yarn.Unity.Example
         public void SetChar(string charName) {
             // Character is found by object name. It must have a "Speech" child with Left, Up,
             // Right and Down markers; a missing object throws.
-            GameObject gameObject = GameObject.Find(charName);
+            GameObject character = GameObject.Find(charName);
 
-            Transform speech = gameObject.transform.Find("Speech");
+            Transform speech = character.transform.Find("Speech");
 
             // This first placement is used only to pick the orientation and vertical side below.
             transform.position = cam.WorldToScreenPoint(speech.position);
-            Vector3 character = new Vector3(gameObject.transform.position.x,
-                                    gameObject.transform.position.y,
-                                    gameObject.transform.position.z);
 
             // The "Board" speaker does not make the skater turn to face it.
             if (charName != "Board") {
-                skater.TalkingLookAt(character);
+                skater.TalkingLookAt(character.transform.position);
             }
 
             var speechbubble = transform.GetChild(0).GetComponent<RectTransform>();
             var speechborder = transform.GetChild(0).GetComponent<Image>();
-            var speechbubbler = transform.GetChild(0).GetChild(0).GetComponent<Image>();
+            var bubbleFill = transform.GetChild(0).GetChild(0).GetComponent<Image>();
             var texts = new Text[] { transform.GetChild(0).Find("Text").GetComponent<Text>(),
                                  options.GetChild(0).GetChild(0).Find("Option1").GetComponent<Text>(),
                                  options.GetChild(1).GetChild(0).Find("Option2").GetComponent<Text>()};
 
-            if (gameObject.GetComponent<NPC>())
+            if (character.GetComponent<NPC>())
             {
-                speechbubbler.color = gameObject.GetComponent<NPC>().SpeechBubbleColor;
-                speechborder.color = gameObject.GetComponent<NPC>().BorderColor;
+                bubbleFill.color = character.GetComponent<NPC>().SpeechBubbleColor;
+                speechborder.color = character.GetComponent<NPC>().BorderColor;
             } else
             {
-                speechbubbler.color = wizBubble;
+                bubbleFill.color = wizBubble;
                 speechborder.color = wizBorder;
             }
 
