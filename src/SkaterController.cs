@@ -329,8 +329,8 @@ public class SkaterController : MonoBehaviour
         {
             fx.SmokeCloud.Play();
 
-            // This also disables every capsule in the hierarchy, including the root's. The next line
-            // turns the root capsule back on, so the order matters.
+            // This also disables every capsule in the hierarchy, including the root's. The next
+            // line turns the root capsule back on, so the order matters.
             setRagdollColliders(false);
 
             GetComponent<CapsuleCollider>().enabled = true;

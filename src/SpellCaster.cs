@@ -39,8 +39,8 @@ public class SpellCaster : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps a two-trick combo to a spell; tricks[1] is the latest trick and tricks[0] the one before.
-    /// The array must hold at least two entries or indexing throws.
+    /// Maps a two-trick combo to a spell; tricks[1] is the latest trick and tricks[0] the one
+    /// before. The array must hold at least two entries or indexing throws.
     /// </summary>
     public static MagicSpell? GetAssociatedSpell(Trick[] tricks)
     {

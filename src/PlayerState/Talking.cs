@@ -50,8 +50,8 @@ namespace PlayerState
             
             popups = GameObject.FindGameObjectsWithTag("PopUp");
             activeIndex = new int[popups.Length];
-            // activeCount counts the popups whose NPC was active; exit reactivates only those, using
-            // activeIndex.
+            // activeCount counts the popups whose NPC was active; exit reactivates only those,
+            // using activeIndex.
             activeCount = 0;
             for (int i = 0; i < popups.Length; i++){
                 NPC popupParent = popups[i].GetComponentInParent<NPC>();
